@@ -1,0 +1,38 @@
+using UnityEngine;
+
+/// <summary>
+/// Turns chat text (OrignalText) into the player's language through the translation service and
+/// hands the result to the chat in the scene and to TranslatedText. TranslatedText is empty while
+/// a translation is on its way.
+/// </summary>
+public class BitTranslate
+{
+    public static readonly BitTranslate Instance = new BitTranslate();
+    public static string OrignalText = string.Empty;
+    public static string TranslatedText = string.Empty;
+
+    public static string TargetLanguage
+    {
+        get { return LocalizationLang.Instance ? LocalizationLang.Instance.MyLanguageID : PlayerPrefs.GetString("Lang", "en"); }
+    }
+
+    public void Convert()
+    {
+        TranslatedText = string.Empty;
+        TranslationService.Translate(OrignalText, TargetLanguage, Deliver);
+    }
+
+    void Deliver(string text)
+    {
+        TranslatedText = text;
+        GameChat game = Object.FindObjectOfType<GameChat>();
+        if (game)
+        {
+            game.GameTraslatedResult(text);
+            return;
+        }
+        LobbyChat lobby = Object.FindObjectOfType<LobbyChat>();
+        if (lobby)
+            lobby.LobbyTraslatedResult(text);
+    }
+}

@@ -1,0 +1,86 @@
+// The LAN car's network script (global NetworkPlayer, not UnityEngine.NetworkPlayer): wires up the local player's car,
+// starts the first kickoff (and on the host the kickoff ball), keeps the player's address and match score for the
+// scoreboard, and records on the host who touched the ball last (BallAuthority) so a goal has a scorer.
+using UnityEngine;
+using UnityEngine.Networking;
+
+public class NetworkPlayer : NetworkBehaviour
+{
+	public AwardsPlayer.PlayerScore PlayerScoreData = new AwardsPlayer.PlayerScore ();
+	public string MyIP = string.Empty;
+
+	SystemManager.madPlayers owner;
+	Vector3 spawnPosition;
+	Quaternion spawnRotation;
+
+	void Start ()
+	{
+		// The spawn spot is where the host placed the car; it faces the centre spot.
+		spawnPosition = transform.position;
+		Vector3 toCentre = new Vector3 (-spawnPosition.x, 0f, -spawnPosition.z);
+		spawnRotation = toCentre.sqrMagnitude > 0.01f ? Quaternion.LookRotation (toCentre) : transform.rotation;
+		transform.rotation = spawnRotation;
+
+		// The host spawned each car for the connection whose index is the player's PlayerId.
+		Wlan_management wlan = Wlan_management.Instance;
+		if (isLocalPlayer)
+			owner = wlan.Mplayer;
+		else
+			owner = wlan.MadPlayers.Find (p => !p.islocal && p.PlayerId == playerControllerId);
+		RefreshIP ();
+		if (!isLocalPlayer)
+			return;
+
+		gameObject.name = "Player";
+		GameManager.Instance.Player = gameObject;
+		if (Camera.main && Camera.main.GetComponent<RLCamera> ())
+			Camera.main.GetComponent<RLCamera> ().target = transform;
+		if (isServer) {
+			GameManager.Instance.BallSpawn ();
+			GameManager.Instance.StartBallValidation ();
+		}
+		GameManager.Instance.RoundOver ();
+		GameManager.Instance.RestartRound ();
+		InvokeRepeating ("UpdateScoreData", 1f, 1f);
+	}
+
+	void RefreshIP ()
+	{
+		if (owner != null && !string.IsNullOrEmpty (owner.PlayerIp))
+			MyIP = owner.PlayerIp;
+		else if (isLocalPlayer)
+			MyIP = Network.player.ipAddress;
+	}
+
+	// The local player's awards so far, as AwardsPlayer packs them for the other players.
+	void UpdateScoreData ()
+	{
+		RefreshIP ();
+		if (AwardsPlayer.AWP)
+			PlayerScoreData = JsonUtility.FromJson<AwardsPlayer.PlayerScore> (AwardsPlayer.AWP.GetDataString ());
+	}
+
+	public void ResetCarPosition ()
+	{
+		Rigidbody rb = GetComponent<Rigidbody> ();
+		if (rb) {
+			rb.velocity = Vector3.zero;
+			rb.angularVelocity = Vector3.zero;
+		}
+		transform.position = spawnPosition;
+		transform.rotation = spawnRotation;
+	}
+
+	void OnCollisionEnter (Collision col)
+	{
+		if (!isServer || owner == null || !col.gameObject.CompareTag ("Ball"))
+			return;
+		BallAuthority ba = col.gameObject.GetComponent<BallAuthority> ();
+		if (ba == null)
+			return;
+		RefreshIP ();
+		ba.CmdServerUpdate (owner.PlayerTeam, MyIP);
+		// The SyncVar hook that marks the team on the host (UpdateOrange/UpdateBlue) is not run here.
+		ba.LastPlayerTeam = owner.PlayerTeam;
+	}
+}
