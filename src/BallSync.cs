@@ -41,34 +41,25 @@ public class BallSync : NetworkBehaviour
         }
     }
 
-    void Start()
+    void Awake()
     {
         rb = GetComponent<Rigidbody>();
-        if (isServer)
-            NetworkServer.RegisterHandler(BallStateMsg, OnServerState);
-        NetworkClient client = NetworkManager.singleton ? NetworkManager.singleton.client : null;
-        if (client != null && !isServer)
-            client.RegisterHandler(BallStateMsg, OnClientState);
     }
 
-    /// <summary>
-    /// On the host the authority is the connection BallAuthority gave the ball (none or the host's
-    /// own connection 0 means the host).
-    /// </summary>
-    bool HasBallAuthority
+    public override void OnStartServer()
     {
-        get
-        {
-            if (!isServer)
-                return hasAuthority;
-            NetworkConnection owner = GetComponent<NetworkIdentity>().clientAuthorityOwner;
-            return owner == null || owner.connectionId == 0;
-        }
+        NetworkServer.RegisterHandler(BallStateMsg, OnServerState);
+    }
+
+    public override void OnStartClient()
+    {
+        if (NetworkManager.singleton && NetworkManager.singleton.client != null)
+            NetworkManager.singleton.client.RegisterHandler(BallStateMsg, OnClientState);
     }
 
     void FixedUpdate()
     {
-        if (!HasBallAuthority || Time.time < nextSend)
+        if (!hasAuthority || Time.time < nextSend)
             return;
         nextSend = Time.time + SendInterval;
         BallState s = new BallState { netId = netId.Value, position = transform.position, rotation = transform.rotation };
@@ -86,7 +77,7 @@ public class BallSync : NetworkBehaviour
     void OnServerState(NetworkMessage msg)
     {
         BallState s = msg.ReadMessage<BallState>();
-        if (!this || s.netId != netId.Value || msg.conn != GetComponent<NetworkIdentity>().clientAuthorityOwner || HasBallAuthority)
+        if (!this || s.netId != netId.Value || msg.conn != GetComponent<NetworkIdentity>().clientAuthorityOwner || hasAuthority)
             return;
         target = s;
         NetworkServer.SendToAll(BallStateMsg, s);
@@ -95,7 +86,7 @@ public class BallSync : NetworkBehaviour
     void OnClientState(NetworkMessage msg)
     {
         BallState s = msg.ReadMessage<BallState>();
-        if (this && s.netId == netId.Value && !HasBallAuthority)
+        if (this && !isServer && s.netId == netId.Value && !hasAuthority)
             target = s;
     }
 

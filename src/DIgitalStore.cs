@@ -10,7 +10,7 @@ using System.Collections.Generic;
 /// Store screen controller: coin purchases of battery and customisations, and real-money purchases
 /// checked against the store receipt.
 /// </summary>
-public class DIgitalStore : MonoBehaviour
+public class DIgitalStore : MonoBehaviour, IStoreListener
 {
 
     /// <summary>
@@ -72,6 +72,17 @@ public class DIgitalStore : MonoBehaviour
     void Awake()
     {
         _instance = this;
+        UnityPurchasing.Initialize(this, ConfigurationBuilder.Instance(StandardPurchasingModule.Instance())
+            .AddProduct("quadatec.removeads", ProductType.NonConsumable).AddProduct("quadatec.lifetimebattery", ProductType.NonConsumable)
+            .AddProduct("quadatec.smallpack", ProductType.Consumable).AddProduct("quadatec.mediumpack", ProductType.Consumable)
+            .AddProduct("quadatec.largepack", ProductType.Consumable));
+    }
+    /// <summary>
+    /// Starts a real-money purchase; the store answers through ProcessPurchase or OnPurchaseFailed.
+    /// </summary>
+    public void PurchaseRealItem(string productId)
+    {
+        controller.InitiatePurchase(productId);
     }
 
     /// <summary>
@@ -549,42 +560,16 @@ public class DIgitalStore : MonoBehaviour
     private IStoreController controller;
     public IExtensionProvider extensions;
     /// <summary>
-    /// The receipt is validated, but nothing is granted here and every purchase is reported
-    /// Complete whatever the result.
+    /// Every purchase goes to Fullfill, which grants it only when its receipt is valid.
     /// </summary>
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
     {
-        bool valid = true;
-        CrossPlatformValidator validator = new CrossPlatformValidator(GooglePlayTangle.Data(), AppleTangle.Data(), Application.identifier);
-        try
-        {
-            // On Google Play, result has a single product ID.
-            // On Apple stores, receipts contain multiple products.
-            IPurchaseReceipt[] result = validator.Validate(e.purchasedProduct.receipt);
-            // For informational purposes, we list the receipt(s)
-            Debug.Log("Receipt is valid. Contents:");
-            foreach (IPurchaseReceipt productReceipt in result)
-            {
-                Debug.Log(productReceipt.productID);
-                Debug.Log(productReceipt.purchaseDate);
-                Debug.Log(productReceipt.transactionID);
-            }
-        }
-        catch (IAPSecurityException)
-        {
-            Debug.Log("Invalid receipt, not unlocking content");
-            valid = false;
-        }
-        if (valid)
-        {
-        }
+        Fullfill(e.purchasedProduct, e);
         return PurchaseProcessingResult.Complete;
     }
     public void OnPurchaseFailed(Product i, PurchaseFailureReason p)
     {
-        _HeaderText.text = "" + LocalizationLang.Instance.DynamicString("ERROR!") + "";
-        _MessageText.text = LocalizationLang.Instance.DynamicString("INTERNAL ERROR!") +"";
-        POPUP_SUCCESS.gameObject.SetActive(true);
+        Fullfill(i, p);
     }
 
 }

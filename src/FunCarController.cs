@@ -95,6 +95,8 @@ public class FunCarController : MonoBehaviour
 			} else {
 				v -= fwd * speed * Mathf.Clamp01 (dt);
 			}
+			if (!boost && Mathf.Abs (speed) > TopSpeed)
+				v -= fwd * (speed - Mathf.Sign (speed) * TopSpeed) * Mathf.Clamp01 (2f * dt);
 			transform.Rotate (0f, steer * TurnRate * Mathf.Clamp (speed / 6f, -1f, 1f) * dt, 0f);
 		} else {
 			airTime += dt;

@@ -527,6 +527,9 @@ public class GameManagerOnline : Photon.MonoBehaviour
                 PlayerCar = PhotonNetwork.Instantiate(Cars[ProfileManager.Instance.Pstats.PlayerSelectedCar - 1].name, purpleSpawn[PlayerSpawnPosition].position, Quaternion.identity, 0);
             }
             PlayerCar.transform.LookAt(Vector3.zero);
+            // The local car goes by "Player" (ball, boost pads and goals look for that name) and the camera follows it.
+            PlayerCar.name = "Player";
+            Camera.main.GetComponent<RLCamera>().target = PlayerCar.transform;
         }
     }
 
@@ -779,6 +782,8 @@ public class GameManagerOnline : Photon.MonoBehaviour
 
     void ScoreBoardUpdate()
     {
+        // The local player's match stats, which every scoreboard reads from the SCORES property.
+        PhotonNetwork.player.SetCustomProperties(RoomProp.CustomPropSet("SCORES", AwardsPlayer.AWP.GetDataString()));
         SyncPlayers();
 
         //If ScoreBoard is not Visable

@@ -1144,16 +1144,8 @@ public class UI_Manager : MonoBehaviour
             CarBtnPrimary.image.color = CurrentSelectedCar.CarMaterialBody.color;
             CarBtnSecondery.image.color = CurrentSelectedCar.CarSeconderyMaterial.color;
         }
-        // The stored colours follow the preview here, but nothing is saved until CarColorOk.
-        // CarColorCancle restores from the car's own Primary and Secondery fields.
-        foreach (QuadatecCar _bp in _QuadatecCars)
-        {
-            if (_bp.CarID == CurrentSelectedCar.CarID)
-            {
-                _bp.Primary = CurrentSelectedCar.CarMaterialBody.color;
-                _bp.Secondery = CurrentSelectedCar.CarSeconderyMaterial.color;
-            }
-        }
+        // Only the materials show the preview; the stored colours change in CarColorOk, so
+        // CarColorCancle can restore them.
     }
     public void CarColorOk()
     {

@@ -164,7 +164,11 @@ namespace UnityEngine
             invokes.Add(new Invocation { owner = owner, method = method, due = Time.time + time, rate = rate });
         }
 
-        internal static void QueueDestroy(Object o, float t) { destroyQueue.Add(new KeyValuePair<Object, float>(o, Time.time + t)); }
+        internal static void QueueDestroy(Object o, float t)
+        {
+            if (t <= 0) o.doomed = true;
+            destroyQueue.Add(new KeyValuePair<Object, float>(o, Time.time + t));
+        }
         internal static void DestroyNow(Object o)
         {
             if (o.destroyed) return;
@@ -196,13 +200,13 @@ namespace UnityEngine
         static IEnumerable<MonoBehaviour> Running()
         {
             return objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>()
-                .Where(b => b.isEnabled && b.awoken && !b.destroyed).ToArray();
+                .Where(b => b.isEnabled && b.awoken && !b.destroyed && !b.doomed && !b.gameObject.doomed).ToArray();
         }
         static void Broadcast(string message)
         {
             foreach (MonoBehaviour mb in Running())
             {
-                if (mb.destroyed || !mb.isEnabled || !mb.gameObject.activeInHierarchy) continue;
+                if (mb.destroyed || mb.doomed || !mb.isEnabled || !mb.gameObject.activeInHierarchy) continue;
                 if (message == "Update" && !mb.started) { mb.started = true; Call(mb, "Start"); if (mb.destroyed || !mb.isEnabled) continue; }
                 if (message != "FixedUpdate" || mb.started) Call(mb, message);
             }
@@ -333,7 +337,7 @@ namespace UnityEngine
         public bool allowSceneActivation = true;
         public float progress { get { return finished ? 1 : Mathf.Min(0.9f, ticks / 10f * 0.9f); } }
         public bool isDone { get { return finished; } }
-        internal bool ReadyToActivate { get { return ticks >= 10 && allowSceneActivation; } }
+        internal bool ReadyToActivate { get { return ticks > 11 && allowSceneActivation; } }
         internal void Tick() { ticks++; }
         internal void Finish() { finished = true; }
     }

@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public partial class Object
     {
-        internal bool destroyed;
+        internal bool destroyed, doomed;
         string objName;
         static int nextId = 1;
         readonly int id = nextId++;
@@ -98,7 +98,7 @@ namespace UnityEngine
         {
             if (typeof(Transform).IsAssignableFrom(t) && tr != null)
             {
-                if (t == typeof(RectTransform) && !(tr is RectTransform)) { var rt = (RectTransform)AddComponentNoWake(t); rt.CopyFrom(tr); components.Remove(tr); components.Remove(rt); components.Insert(0, rt); tr = rt; return rt; }
+                if (t == typeof(RectTransform) && !(tr is RectTransform)) { Transform old = tr; var rt = (RectTransform)AddComponentNoWake(t); rt.CopyFrom(old); components.Remove(old); components.Remove(rt); components.Insert(0, rt); tr = rt; return rt; }
                 return tr;
             }
             Component c = AddComponentNoWake(t);

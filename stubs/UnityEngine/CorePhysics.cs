@@ -14,7 +14,10 @@ namespace UnityEngine
 
     public partial class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity, centerOfMass;
+        public Vector3 angularVelocity, centerOfMass;
+        Vector3 v;
+        // Setting a velocity wakes a sleeping body, as in the engine.
+        public Vector3 velocity { get { return v; } set { v = value; if (value != Vector3.zero) sleeping = false; } }
         public float mass = 1, drag, angularDrag = 0.05f, maxAngularVelocity = 7;
         public bool useGravity = true, isKinematic, detectCollisions = true, freezeRotation;
         public RigidbodyConstraints constraints;
@@ -247,7 +250,7 @@ namespace UnityEngine
             {
                 Vector3 m = o - c.WorldCenter;
                 float b = Vector3.Dot(m, d), cc = m.sqrMagnitude - c.Radius * c.Radius;
-                if (cc > 0 && b > 0) return false;
+                if (cc <= 0 || b > 0) return false; // a ray starting inside a collider does not hit it
                 float disc = b * b - cc;
                 if (disc < 0) return false;
                 t = Mathf.Max(0, -b - Mathf.Sqrt(disc));
@@ -265,8 +268,9 @@ namespace UnityEngine
                 tmax = Mathf.Min(tmax, t2);
                 if (tmin > tmax) return false;
             }
+            if (axis < 0) return false;
             t = tmin;
-            if (axis >= 0) n[axis] = sign;
+            n[axis] = sign;
             return true;
         }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)

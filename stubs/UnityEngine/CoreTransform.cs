@@ -44,6 +44,15 @@ namespace UnityEngine
             return t;
         }
         public Transform FindChild(string n) { return Find(n); }
+        // A RectTransform added to an object takes its Transform's place in the hierarchy (parent and children).
+        internal void TakePlaceOf(Transform t)
+        {
+            parentT = t.parentT;
+            if (parentT != null) parentT.children[parentT.children.IndexOf(t)] = this;
+            foreach (Transform c in t.children) c.parentT = this;
+            children.AddRange(t.children);
+            t.children.Clear(); t.parentT = null;
+        }
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
         public Vector3 lossyScale { get { return parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale); } }
@@ -95,7 +104,7 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta = new Vector2(100, 100), anchoredPosition, anchorMin, anchorMax, pivot = new Vector2(0.5f, 0.5f), offsetMin, offsetMax;
         public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
-        internal void CopyFrom(Transform t) { localPosition = t.localPosition; localRotation = t.localRotation; localScale = t.localScale; }
+        internal void CopyFrom(Transform t) { localPosition = t.localPosition; localRotation = t.localRotation; localScale = t.localScale; TakePlaceOf(t); }
     }
 
     public partial class Camera : Behaviour

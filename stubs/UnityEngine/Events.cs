@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's events (UnityEngine.Events): listener lists that Invoke runs in order.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -10,7 +11,8 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        internal List<Delegate> calls = new List<Delegate>();
+        // Listeners set in the scene (the inspector's persistent calls) run first and stay on RemoveAllListeners.
+        internal List<Delegate> persistent = new List<Delegate>(), calls = new List<Delegate>();
         // The control whose field holds this event; a clone that still shares the event gets its own copy.
         internal object owner;
 
@@ -23,6 +25,7 @@ namespace UnityEngine.Events
             {
                 T copy = new T();
                 copy.calls.AddRange(e.calls);
+                copy.persistent.AddRange(e.persistent);
                 e = copy;
             }
             e.owner = who;
@@ -34,15 +37,17 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { calls.Add(call); }
+        public void AddPersistentListener(UnityAction call) { persistent.Add(call); }
         public void RemoveListener(UnityAction call) { calls.Remove(call); }
-        public void Invoke() { foreach (var c in calls.ToArray()) ((UnityAction)c)(); }
+        public void Invoke() { foreach (var c in persistent.Concat(calls).ToArray()) ((UnityAction)c)(); }
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
+        public void AddPersistentListener(UnityAction<T0> call) { persistent.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-        public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) ((UnityAction<T0>)c)(arg0); }
+        public void Invoke(T0 arg0) { foreach (var c in persistent.Concat(calls).ToArray()) ((UnityAction<T0>)c)(arg0); }
     }
 }

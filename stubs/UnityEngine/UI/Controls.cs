@@ -37,6 +37,8 @@ namespace UnityEngine.UI
         ToggleGroup m_Group;
         bool m_IsOn;
 
+        void OnEnable() { if (m_Group != null && !m_Group.toggles.Contains(this)) m_Group.toggles.Add(this); }
+
         public ToggleGroup group
         {
             get { return m_Group; }
@@ -141,6 +143,7 @@ namespace UnityEngine.UI
         public class OptionData
         {
             public string text;
+            public OptionData() { }
             public OptionData(string text) { this.text = text; }
         }
         public class DropdownEvent : UnityEvent<int> { }
