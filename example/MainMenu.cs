@@ -249,6 +249,9 @@ public static partial class Scenes
         Lan.Host_setting_buttons = new Button[settings.Length];
         for (int i = 0; i < settings.Length; i++) { string s = settings[i]; Lan.Host_setting_buttons[i] = Btn("HostSetting" + s.Replace("$", ""), lobby, () => Ui.ItemControl(s)); }
         Set(Online, "hostSettingBtns", System.Array.ConvertAll(Lan.Host_setting_buttons, b => b.gameObject));
+        foreach (string g in new[] { "00", "01", "10", "11", "20", "21" }) Btn("GameSetting" + g, lobby, () => Online.GameSettingsChange(g));
+        Btn("KickPlayer", lobby, () => Online.PlayerOption(0));
+        Btn("MakeHost", lobby, () => Online.PlayerOption(1));
         Back(lobby, () => { Ui.DisconnectGame(); Ui.EnterScreen(0); });
 
         Sprite[] lan = Sprites("LanPlayer", 4);
@@ -269,6 +272,7 @@ public static partial class Scenes
         {
             GameObject g = new GameObject("OnlinePlayerRow");
             g.AddComponent<Image>();
+            g.AddComponent<Button>();
             Make<Image>("Platform", g.transform);
             Label("Name", g.transform);
             Make<Image>("TeamCar", g.transform);

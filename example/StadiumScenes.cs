@@ -58,13 +58,15 @@ public static partial class StadiumScenes
         {
             float s = i / 9f - 0.5f, side = i % 2 == 0 ? -1f : 1f;
             tm.AttackRecord[i].Force = Drill(tm.AttackRecord[i], new Vector3(side * 50f, 8f, -70f), new Vector3(-side * i * 1.5f, BallRadius, 14f - Half), 2f);
-            tm.AttackRecord[i + 10].Force = Drill(tm.AttackRecord[i + 10], new Vector3(s * 100f, 8f, 20f), new Vector3(-s * 12f, 4f, Half + 2f), 3f);
+            tm.AttackRecord[i + 10].Force = Drill(tm.AttackRecord[i + 10], new Vector3(s * 100f, 8f, 20f), new Vector3(-s * 12f, 4f, Half + 2f), 1.5f);
         }
     }
 
+    // Aimed for half the ball's float: only a ball that has left the floor floats (NetworkSphere), and a drill ball
+    // respawned at its start spot has not, so each drill reaches its goal either way.
     static float Drill(TrainingManager.metarecord r, Vector3 from, Vector3 to, float t)
     {
-        Vector3 v = (to - from) / t - Physics.gravity * (1f - BallFloat) * (0.5f * t);
+        Vector3 v = (to - from) / t - Physics.gravity * (1f - BallFloat * 0.5f) * (0.5f * t);
         r.BallPosition.position = from;
         r.TargetPosition.position = from + v.normalized * 10f;
         return v.magnitude * BallMass;

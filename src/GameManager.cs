@@ -454,6 +454,8 @@ public class GameManager : MonoBehaviour
 			ProfileManager.Instance.Pstats.Energy = 0;
 		}
 		won = wonExtraOne;
+		// The awards' score reads the win from AwardsPlayer, as the online match sets it.
+		AwardsPlayer.AWP.iswinner = won;
 		AwardsPlayer.AWP.SetAwardsData (MVP, won, TeamOneGoals, TeamTwoGoals, i, ProfileManager.Instance.Pstats.PlayerLevel, ProfileManager.Instance.Pstats.PlayerScore);
 		if (!IsTrainning) {
 			ProfileManager.Instance.SaveGame ();

@@ -159,14 +159,14 @@ public class GameManagerOnline : Photon.MonoBehaviour
         {
             var nfi = (NotificationInfo)Not_Queue.Dequeue();
 
-            // The last character of each message is a marker: "o" picks the first notification
-            // sprite, "p" the second, anything else the third. It is always stripped before
+            // The last character of each message is a marker (upper-cased with the message): "o"
+            // picks the first notification sprite, "p" the second, anything else the third. It is always stripped before
             // display, so callers must append one, and an empty message would throw here.
-            if (nfi.n_message.Substring(nfi.n_message.Length - 1) == "o")
+            if (nfi.n_message.Substring(nfi.n_message.Length - 1) == "O")
             {
                 notification.GetComponent<Image>().sprite = sprt_not[0];
             }
-            else if (nfi.n_message.Substring(nfi.n_message.Length - 1) == "p")
+            else if (nfi.n_message.Substring(nfi.n_message.Length - 1) == "P")
             {
                 notification.GetComponent<Image>().sprite = sprt_not[1];
             }
@@ -288,14 +288,14 @@ public class GameManagerOnline : Photon.MonoBehaviour
                     buffered_Players.Add(p);
             }
 
-            //Remove disconnected Player
+            //Remove disconnected Player; one who left the match stays on the board with their goals
             var l_Playerlist = PhotonNetwork.playerList.ToList();
             // Removing from a list while iterating it with foreach throws, so the loop breaks
             // after the first removal. Only one departed player is dropped per call, and the
             // one-second ScoreBoardUpdate repeat clears the rest.
             foreach (var p in buffered_Players)
             {
-                if (!l_Playerlist.Contains(p))
+                if (!l_Playerlist.Contains(p) && !p.leftGame)
                 {
                     buffered_Players.Remove(p);
                     break;
@@ -703,10 +703,6 @@ public class GameManagerOnline : Photon.MonoBehaviour
 
     void OnPhotonPlayerDisconnected(PhotonPlayer player)
     {
-        //Update ScoreBord
-        ScoreBoardUpdate();
-
-
         foreach (var p in buffered_Players)
         {
             if (player == p)
@@ -714,6 +710,9 @@ public class GameManagerOnline : Photon.MonoBehaviour
                 p.leftGame = true;
             }
         }
+
+        //Update ScoreBord
+        ScoreBoardUpdate();
 
         TeamExistCheck();
 
@@ -782,8 +781,10 @@ public class GameManagerOnline : Photon.MonoBehaviour
 
     void ScoreBoardUpdate()
     {
-        // The local player's match stats, which every scoreboard reads from the SCORES property.
-        PhotonNetwork.player.SetCustomProperties(RoomProp.CustomPropSet("SCORES", AwardsPlayer.AWP.GetDataString()));
+        // The local player's match stats, which every scoreboard reads from the SCORES property;
+        // after the match the win and MVP bonuses would count in them, so they stay as they were.
+        if (!gameOver)
+            PhotonNetwork.player.SetCustomProperties(RoomProp.CustomPropSet("SCORES", AwardsPlayer.AWP.GetDataString()));
         SyncPlayers();
 
         //If ScoreBoard is not Visable

@@ -21,7 +21,8 @@ public class GoalPost : MonoBehaviour
 
 	void OnTriggerEnter (Collider col)
 	{
-		if (!col.CompareTag ("Ball"))
+		// Online the goal is GoalPost1's.
+		if (!col.CompareTag ("Ball") || !SelectGameType.Instance._ISlocalGame)
 			return;
 		GameManager gm = GameManager.Instance;
 		bool match = !gm.IsTrainning;

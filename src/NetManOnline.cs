@@ -777,6 +777,9 @@ public class NetManOnline : Photon.MonoBehaviour
                 GameObject ob = Instantiate(playerInfoPrefab, new Vector3(playerInfoPrefab.transform.position.x, 0, playerInfoPrefab.transform.position.z), Quaternion.identity);
                 ob.transform.SetParent(playerInfoHolder, false);
                 ob.name = pps[i].name;
+                // Tapping a row selects that player for PlayerOption (kick or hand over host).
+                PhotonPlayer rowPlayer = pps[i];
+                ob.GetComponent<Button>().onClick.AddListener(() => selectedPlayer = rowPlayer);
                 if (pps[i].isLocal)
                 {
                     Color c = ob.GetComponent<Image>().color;
@@ -1120,22 +1123,21 @@ public class NetManOnline : Photon.MonoBehaviour
         {
             if (s.Substring(1, 1) == "0")
             {
-                if (gsstadium > 1)
+                if (gsstadium > 2)
                 {
                     gsstadium--;
                     txt_gameSettings[0].text = stadiumNames[gsstadium];
-                    gamsett.sprite = stadiumImages[gsstadium];
+                    gamsett.sprite = stadiumImages[gsstadium - 1];
                 }
             }
             else
             {
-                // The upper stadium bound comes from the build's scene count, so a stadium index
-                // is always a scene that can be loaded.
-                if (gsstadium < SceneManager.sceneCountInBuildSettings - 1)
+                // Stadiums are 2 to 5, the last entry of stadiumNames.
+                if (gsstadium < stadiumNames.Length - 1)
                 {
                     gsstadium++;
                     txt_gameSettings[0].text = stadiumNames[gsstadium];
-                    gamsett.sprite = stadiumImages[gsstadium];
+                    gamsett.sprite = stadiumImages[gsstadium - 1];
                 }
             }
         }

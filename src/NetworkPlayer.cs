@@ -1,6 +1,7 @@
 // The LAN car's network script (global NetworkPlayer, not UnityEngine.NetworkPlayer): wires up the local player's car,
 // starts the first kickoff (and on the host the kickoff ball), keeps the player's address and match score for the
-// scoreboard, and records on the host who touched the ball last (BallAuthority) so a goal has a scorer.
+// scoreboard, and records on the host who touched the ball last (BallAuthority) so a goal has a scorer and the ball's
+// authority follows that car.
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -52,11 +53,12 @@ public class NetworkPlayer : NetworkBehaviour
 			MyIP = Network.player.ipAddress;
 	}
 
-	// The local player's awards so far, as AwardsPlayer packs them for the other players.
+	// The local player's awards so far, as AwardsPlayer packs them for the other players; after the match the win
+	// bonus would count in them, so they stay as they were.
 	void UpdateScoreData ()
 	{
 		RefreshIP ();
-		if (AwardsPlayer.AWP)
+		if (AwardsPlayer.AWP && !GameManager.Instance.gameOver)
 			PlayerScoreData = JsonUtility.FromJson<AwardsPlayer.PlayerScore> (AwardsPlayer.AWP.GetDataString ());
 	}
 
@@ -80,6 +82,7 @@ public class NetworkPlayer : NetworkBehaviour
 			return;
 		RefreshIP ();
 		ba.CmdServerUpdate (owner.PlayerTeam, MyIP);
+		ba.RunOnlyOnServer ((int)netId.Value);
 		// The SyncVar hook that marks the team on the host (UpdateOrange/UpdateBlue) is not run here.
 		ba.LastPlayerTeam = owner.PlayerTeam;
 	}

@@ -541,6 +541,7 @@ public class SystemManager : MonoBehaviour
             _room.madRoom_val_MapNumber = mapNumber;
             _room.madRoom_val_MapTime = mapTime;
             _room.madRoom_val_MaxPlayers = maxPlayers;
+            _room.madRoom_val_Password = Password + string.Empty;
             _room.madRoom_val_CurrentPlayers = CurrentPlayers;
             _room.madRoom_Ping = ping; 
             Myrooms.Add(_room);
@@ -657,6 +658,9 @@ public class SystemManager : MonoBehaviour
     }
     private void UpdateCurrentRoom(string roomip)
     {
+        // The match time comes from the room advertised at that address.
+        foreach (madRoom r in Myrooms)
+            if (r.RoomIp == roomip) CurrentRoom.madRoom_val_MapTime = r.madRoom_val_MapTime;
         foreach (madPlayers w in MyFriends)
         {
             // Only a host entry with a stadium index inside both collections updates the current

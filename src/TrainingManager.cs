@@ -307,6 +307,8 @@ public class TrainingManager : MonoBehaviour
 
 	public void SelectFreeplay()
 	{
+		// Free play ends a running drill.
+		StopAllCoroutines();
 		TrainingMode = 99;
 		GameManager.Instance.RoundOver();
 		GameManager.Instance.RestartRound();
@@ -365,6 +367,7 @@ public class TrainingManager : MonoBehaviour
 		}
 		GameManager.Instance.RoundOver();
 		GameManager.Instance.RestartRound();
+		StopAllCoroutines();
 		StartCoroutine(Train());
 		if ((Object)Ball == (Object)null)
 		{

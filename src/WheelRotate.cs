@@ -15,7 +15,7 @@ public class WheelRotate : NetworkBehaviour
 	{
 		if (PhotonNetwork.inRoom)
 		{
-			if (!PhotonNetwork.player.IsLocal)
+			if (!base.transform.root.GetComponent<PhotonView>().isMine)
 			{
 				rbody = base.transform.root.gameObject.GetComponent<Rigidbody>();
 			}

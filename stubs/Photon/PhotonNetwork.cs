@@ -295,6 +295,13 @@ public static class PhotonNetwork
         return Spawn(prefabName, position, rotation, player.ID);
     }
 
+    /// <summary>Stand-in: another player in the room instantiates a prefab; the copy arrives here, owned by that player.</summary>
+    public static GameObject InstantiateFrom(PhotonPlayer sender, string prefabName, Vector3 position, Quaternion rotation)
+    {
+        if (sender.room == null || sender.room != current) { Debug.LogError("InstantiateFrom: " + sender + " is not in this room"); return null; }
+        return Spawn(prefabName, position, rotation, sender.ID);
+    }
+
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
     {
         if (!isMasterClient) { Debug.LogError("InstantiateSceneObject " + prefabName + ": only the master client may do this"); return null; }

@@ -230,10 +230,11 @@ namespace UnityEngine
         static void Send(Collider c, string message, object arg)
         {
             if (!c || !c.gameObject.activeInHierarchy) return;
-            foreach (MonoBehaviour mb in c.gameObject.GetComponents<MonoBehaviour>()) if (mb.isEnabled) EngineHost.Call(mb, message, arg);
+            // As in the engine, disabled behaviours get these messages too.
+            foreach (MonoBehaviour mb in c.gameObject.GetComponents<MonoBehaviour>()) EngineHost.Call(mb, message, arg);
             Rigidbody rb = c.attachedRigidbody;
             if (rb != null && rb.gameObject != c.gameObject)
-                foreach (MonoBehaviour mb in rb.gameObject.GetComponents<MonoBehaviour>()) if (mb.isEnabled) EngineHost.Call(mb, message, arg);
+                foreach (MonoBehaviour mb in rb.gameObject.GetComponents<MonoBehaviour>()) EngineHost.Call(mb, message, arg);
         }
         static bool Overlap(Collider a, Collider b)
         {

@@ -162,6 +162,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GameSettingsStadiumStaysWithinTheStadiums()
+        {
+            Menu();
+            Host("Arena");
+            Text map = Part(4, "GameSettingsMap").GetComponent<Text>();
+            for (int i = 0; i < 5; i++) Scenes.Click("GameSetting01");
+            Assert.Equal("CLOUD MATRIX", map.text);
+            for (int i = 0; i < 5; i++) Scenes.Click("GameSetting00");
+            Assert.Equal("MOSAIC PARK", map.text);
+        }
+
+        [Theory]
+        [InlineData("KickPlayer", " Kicked By Host")]
+        [InlineData("MakeHost", " Is Now Host")]
+        public void HostActsOnTheTappedPlayerRow(string button, string message)
+        {
+            Menu();
+            Host("Arena");
+            PhotonPlayer bob = PhotonNetwork.room.AddPlayer("Bob", PlayerProps(Team.blue));
+            Assert.True(EngineHost.StepUntil(() => PlayerRows().Any(r => r.name == "Bob"), 0.5f));
+            PlayerRows().First(r => r.name == "Bob").GetComponent<Button>().onClick.Invoke();
+            Scenes.Click(button);
+            EngineHost.Frame();
+            Assert.Contains("Bob" + message, Chat);
+            Assert.Equal(button == "KickPlayer", !PhotonNetwork.playerList.Contains(bob));
+            Assert.Equal(button == "MakeHost", bob.IsMasterClient);
+        }
+
+        [Fact]
         public void LobbyChatGoesByRpcThroughTranslationIntoHistory()
         {
             Menu();
