@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.Audio;
 
 /// <summary>
-/// Holds the shared clips and mixer groups that cars and the ball pick up at start. One is kept
-/// across scenes; a second copy destroys itself.
+/// Holds the shared clips and mixer groups that cars and the ball pick up at start: the scene's
+/// own holder, found on first use.
 /// </summary>
 public class SoundHolder : MonoBehaviour
 {
@@ -19,16 +19,5 @@ public class SoundHolder : MonoBehaviour
             if (!_instance) _instance = FindObjectOfType<SoundHolder>();
             return _instance;
         }
-    }
-
-    void Awake()
-    {
-        if (_instance && _instance != this)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        _instance = this;
-        DontDestroyOnLoad(gameObject);
     }
 }

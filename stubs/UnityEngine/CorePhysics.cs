@@ -123,7 +123,22 @@ namespace UnityEngine
         internal override Vector3 HalfExtents { get { Vector3 s = transform.lossyScale; return new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), Mathf.Abs(size.z * s.z)) * 0.5f; } }
     }
     public partial class MeshCollider : BoxCollider { }
-    public partial class Collider2D : Component { public bool isTrigger; }
+    public partial class Collider2D : Component
+    {
+        public bool isTrigger;
+        public Vector2 offset;
+    }
+    // 2D: boxes in the x-y plane; overlaps with a trigger send OnTriggerEnter2D when a Rigidbody2D is involved.
+    public partial class BoxCollider2D : Collider2D
+    {
+        public Vector2 size = Vector2.one;
+        internal bool Overlaps(BoxCollider2D o)
+        {
+            Vector3 a = transform.position + (Vector3)offset, b = o.transform.position + (Vector3)o.offset;
+            return Mathf.Abs(a.x - b.x) * 2 <= size.x + o.size.x && Mathf.Abs(a.y - b.y) * 2 <= size.y + o.size.y;
+        }
+    }
+    public partial class Rigidbody2D : Component { }
 
     public struct ContactPoint
     {
@@ -188,6 +203,7 @@ namespace UnityEngine
                 if (cf.enabled && body != null) { body.AddForce(cf.force); body.AddRelativeForce(cf.relativeForce); body.AddTorque(cf.torque); }
             }
             foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>()) rb.Integrate(dt);
+            Step2D();
             Collider[] all = Colliders(-1).ToArray();
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < all.Length; i++)
@@ -220,6 +236,22 @@ namespace UnityEngine
             }
             touching.Clear();
             touching.UnionWith(now);
+        }
+        static readonly HashSet<(BoxCollider2D, BoxCollider2D)> touching2D = new HashSet<(BoxCollider2D, BoxCollider2D)>();
+        static void Step2D()
+        {
+            BoxCollider2D[] all = Object.FindObjectsOfType<BoxCollider2D>();
+            var now = new HashSet<(BoxCollider2D, BoxCollider2D)>();
+            foreach (BoxCollider2D a in all)
+                foreach (BoxCollider2D b in all)
+                    if (a != b && (a.isTrigger || b.isTrigger) && (a.GetComponent<Rigidbody2D>() != null || b.GetComponent<Rigidbody2D>() != null) && a.Overlaps(b))
+                    {
+                        now.Add((a, b));
+                        if (!touching2D.Contains((a, b)))
+                            foreach (MonoBehaviour mb in a.gameObject.GetComponents<MonoBehaviour>()) EngineHost.Call(mb, "OnTriggerEnter2D", b);
+                    }
+            touching2D.Clear();
+            touching2D.UnionWith(now);
         }
         static Collision Contact(Collider self, Collider other, Vector3 rel)
         {

@@ -190,6 +190,24 @@ public class DrivingTests : EngineTest
     }
 
     [Fact]
+    public void OnlineOnlyOtherPlayersCarsSpinTheirWheels()
+    {
+        Rig.Room();
+        EngineHost.BuildPrefab(() =>
+        {
+            GameObject car = new GameObject("OnlineCar", typeof(Rigidbody), typeof(PhotonView));
+            new GameObject("Wheel", typeof(WheelRotate)).transform.SetParent(car.transform, false);
+            return car;
+        });
+        GameObject mine = PhotonNetwork.Instantiate("OnlineCar", Vector3.zero, Quaternion.identity, 0);
+        GameObject theirs = PhotonNetwork.InstantiateFrom(PhotonNetwork.room.AddPlayer("Bob"), "OnlineCar", Vector3.zero, Quaternion.identity);
+        Assert.False(mine.GetComponentInChildren<WheelRotate>().enabled);
+        theirs.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 5);
+        EngineHost.Frame();
+        Assert.InRange(theirs.transform.GetChild(0).localEulerAngles.x, 9, 10.5f);
+    }
+
+    [Fact]
     public void ExhaustPlaysOncePerPushAndStops()
     {
         GameObject exhaust = new GameObject("Exhaust", typeof(ParticleSystem), typeof(ParticleSystem), typeof(ParticleSystemPlayer));

@@ -133,6 +133,7 @@ namespace Game.Tests
             Kickoff();
             GameObject me = Gm.Player, other = Car(false).gameObject;
             Drive(me, Vector3.zero, () => Ball.GetComponent<BallAuthority>().OrangePlayerIP == "127.0.0.1");
+            Assert.Equal((int)me.GetComponent<NetworkIdentity>().netId.Value, Ball.GetComponent<BallAuthority>().OwnerId);
             Shoot(-StadiumScenes.Half);
             Assert.True(EngineHost.StepUntil(() => Sh.OrangeTeamScore == 1, 2f));
             Assert.Equal(new[] { "1", "0" }, new[] { Text("OrangeScore"), Text("BlueScore") });

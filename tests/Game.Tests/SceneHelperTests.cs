@@ -159,4 +159,20 @@ public class SceneHelperTests : EngineTest
         EngineHost.Step(1.1f);
         Assert.False(img.enabled || icon.GetComponent<Animator>().enabled);
     }
+
+    [Fact]
+    public void AwardZoneEnteredSetsItsDigitAndOthersReset()
+    {
+        GameObject marker = new GameObject("Marker", typeof(BoxCollider2D), typeof(Rigidbody2D));
+        AwardDetector d = marker.AddComponent<AwardDetector>();
+        new GameObject("Zone3", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().isTrigger = true;
+        GameObject plain = new GameObject("Zone9", typeof(BoxCollider2D));
+        plain.GetComponent<BoxCollider2D>().isTrigger = true;
+        plain.transform.position = new Vector3(5, 0, 0);
+        EngineHost.Step(0.05f);
+        Assert.Equal(3, d.CurrentAward);
+        marker.transform.position = new Vector3(5, 0, 0);
+        EngineHost.Step(0.05f);
+        Assert.Equal(0, d.CurrentAward);
+    }
 }
