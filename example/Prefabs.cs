@@ -126,7 +126,8 @@ public static partial class StadiumScenes
         box.center = new Vector3(0, 0.5f, 0);
         Src(g, "Engine");
         Src(g, "Boost");
-        g.AddComponent<FunCarController>();
+        // Online the car waits for the kickoff's GO (GameManagerOnline.GameStarting switches it on).
+        g.AddComponent<FunCarController>().enabled = !online;
         g.AddComponent<CarSound>();
         Make<MeshRenderer>("Body", g.transform).sharedMaterial = Mat("Car" + id, new Color(id / 7f, 0.3f, 1f - id / 7f));
         for (int i = 0; i < 4; i++)

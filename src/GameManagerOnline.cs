@@ -159,9 +159,10 @@ public class GameManagerOnline : Photon.MonoBehaviour
         {
             var nfi = (NotificationInfo)Not_Queue.Dequeue();
 
-            // The last character of each message is a marker (upper-cased with the message): "o"
-            // picks the first notification sprite, "p" the second, anything else the third. It is always stripped before
-            // display, so callers must append one, and an empty message would throw here.
+            // The last character of each message is a marker, upper-cased with the message: "o"
+            // picks the first notification sprite, "p" the second, anything else the third. It is
+            // always stripped before display, so callers must append one, and an empty message
+            // would throw here.
             if (nfi.n_message.Substring(nfi.n_message.Length - 1) == "O")
             {
                 notification.GetComponent<Image>().sprite = sprt_not[0];
