@@ -175,10 +175,11 @@ namespace UnityEngine
             GameObject g = o as GameObject;
             if (g != null)
             {
-                foreach (Transform c in g.transform.children.ToArray()) DestroyNow(c.gameObject);
                 bool live = g.activeInHierarchy;
-                foreach (Component c in g.components.ToArray()) DestroyComponent(c, live);
-                g.destroyed = true;
+                foreach (Component c in g.components.Where(c => !(c is Transform)).ToArray()) DestroyComponent(c, live);
+                // Children go after the parent's OnDestroy, which may still detach some to keep them.
+                foreach (Transform c in g.transform.children.ToArray()) DestroyNow(c.gameObject);
+                g.destroyed = g.transform.destroyed = true;
                 if (g.transform.parent != null) g.transform.parent.children.Remove(g.transform);
                 objects.Remove(g);
             }

@@ -51,8 +51,8 @@ namespace Game.Tests
             Assert.Equal("secret", row.RoomPassword);
         }
 
-        /// <summary>Fault in SystemManager.OnRoomDataRecived: a new room's password is never stored (null), so an
-        /// open room drawn before its second packet shows the lock.</summary>
+        /// <summary>J9: a new room's empty password is stored with it, so an open room is drawn without the lock from its
+        /// first packet.</summary>
         [Fact]
         public void NewOpenRoomIsDrawnWithoutLock()
         {
@@ -102,8 +102,7 @@ namespace Game.Tests
             Assert.All(Scenes.Lan.Host_setting_buttons, b => Assert.False(b.gameObject.activeSelf));
         }
 
-        /// <summary>Fault in SystemManager.GameStarter/JoinRoom: a joined device hands the match a time of 0, as the
-        /// room's advertised time is never copied into CurrentRoom.</summary>
+        /// <summary>J10/J11: a joined device hands the match the match time its room advertised.</summary>
         [Fact]
         public void JoinedDeviceCarriesTheRoomsMatchTime()
         {

@@ -78,6 +78,7 @@ public class SceneHelperTests : EngineTest
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         EngineHost.Step(0.1f);
         Assert.True(sw == null);
+        Assert.True(kept != null && kept.transform.parent == null);
     }
 
     [Fact]
