@@ -7,10 +7,10 @@ using System.Text.Json;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum ProductType { Consumable, NonConsumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled }
 
     public interface IPurchasingModule { }
     public interface IExtensionProvider { }
@@ -25,8 +25,6 @@ namespace UnityEngine.Purchasing
 
     public interface IStoreController
     {
-        ProductCollection products { get; }
-        void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
     }
 
@@ -47,7 +45,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; internal set; }
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public class ProductCollection
@@ -97,12 +94,11 @@ namespace UnityEngine.Purchasing
         static int transactions;
         internal static readonly HashSet<string> paid = new HashSet<string>();
         public static string LastReceipt { get; private set; }
-        public static Product LastPurchased { get; private set; }
 
         static StandInStore()
         {
             EngineHost.BeforeUpdate += RunDue;
-            EngineHost.ResetEvent += () => { queue.Clear(); paid.Clear(); failNext = null; LastReceipt = null; LastPurchased = null; };
+            EngineHost.ResetEvent += () => { queue.Clear(); paid.Clear(); failNext = null; LastReceipt = null; };
         }
 
         public static void FailNextPurchase(PurchaseFailureReason reason) { failNext = reason; }
@@ -126,13 +122,11 @@ namespace UnityEngine.Purchasing
             public Controller(IStoreListener l) { listener = l; }
             public ProductCollection products { get { return coll; } }
             public void InitiatePurchase(string productId) { Buy(productId, coll.WithID(productId)); }
-            public void InitiatePurchase(Product product) { Buy(product == null ? null : product.definition.id, product); }
 
             void Buy(string id, Product p)
             {
                 var fail = p == null ? PurchaseFailureReason.ProductUnavailable : failNext;
                 failNext = null;
-                LastPurchased = p;
                 if (fail != null) { Later(() => listener.OnPurchaseFailed(p, fail.Value)); return; }
                 string tid = "T" + (++transactions);
                 string r = JsonSerializer.Serialize(new Dictionary<string, string> {

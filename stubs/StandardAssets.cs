@@ -7,14 +7,10 @@ namespace UnityStandardAssets.CrossPlatformInput
     public static class CrossPlatformInputManager
     {
         public static float GetAxis(string name) { return Input.GetAxis(name); }
-        public static float GetAxisRaw(string name) { return Input.GetAxisRaw(name); }
         public static bool GetButton(string name) { return Input.GetButton(name); }
         public static bool GetButtonDown(string name) { return Input.GetButtonDown(name); }
-        public static bool GetButtonUp(string name) { return Input.GetButtonUp(name); }
         public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
-        public static void SetAxisZero(string name) { Input.SetAxis(name, 0f); }
         public static void SetButtonDown(string name) { Input.SetButtonDown(name); }
-        public static void SetButtonUp(string name) { Input.SetButtonUp(name); }
     }
 }
 

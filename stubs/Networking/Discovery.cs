@@ -24,9 +24,6 @@ namespace UnityEngine.Networking
         [NonSerialized] Dictionary<string, NetworkBroadcastResult> received;
 
         static NetworkDiscovery() { NetLoop.Init(); }
-        public bool running { get { return run; } }
-        public bool isServer { get { return server; } }
-        public bool isClient { get { return client; } }
         public Dictionary<string, NetworkBroadcastResult> broadcastsReceived { get { return received; } }
 
         public bool Initialize()

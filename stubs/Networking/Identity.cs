@@ -8,18 +8,16 @@ namespace UnityEngine.Networking
 {
     public readonly record struct NetworkInstanceId(uint Value)
     {
-        public bool IsEmpty() { return Value == 0; }
         public override string ToString() { return Value.ToString(); }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public class SyncVarAttribute : Attribute { public string hook; }
-    [AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { public int channel; }
-    [AttributeUsage(AttributeTargets.Method)] public class ClientRpcAttribute : Attribute { public int channel; }
+    [AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public class NetworkSettingsAttribute : Attribute { public int channel; public float sendInterval = 0.1f; }
 
     public sealed class NetworkIdentity : MonoBehaviour
     {
-        public bool serverOnly, localPlayerAuthority;
+        public bool localPlayerAuthority;
         [NonSerialized] NetworkInstanceId id;
         [NonSerialized] NetworkConnection owner, player;
         [NonSerialized] short pcid = -1;
@@ -27,7 +25,6 @@ namespace UnityEngine.Networking
         public NetworkInstanceId netId { get { return id; } }
         public NetworkConnection clientAuthorityOwner { get { return owner; } }
         public NetworkConnection connectionToClient { get { return player; } }
-        public NetworkConnection connectionToServer { get { return isClient ? NetworkManager.GameClient.connection : null; } }
         public short playerControllerId { get { return pcid; } }
         public bool isServer { get { return id.Value != 0 && NetworkServer.active && NetworkManager.ServerHere; } }
         public bool isClient { get { NetworkClient c = NetworkManager.GameClient; return id.Value != 0 && c != null && c.isConnected; } }
@@ -106,12 +103,9 @@ namespace UnityEngine.Networking
         bool Is(Func<NetworkIdentity, bool> f) { NetworkIdentity i = Identity; return i != null && f(i); }
 
         public bool isServer { get { return Is(i => i.isServer); } }
-        public bool isClient { get { return Is(i => i.isClient); } }
         public bool isLocalPlayer { get { return Is(i => i.isLocalPlayer); } }
         public bool hasAuthority { get { return Is(i => i.hasAuthority); } }
         public NetworkInstanceId netId { get { NetworkIdentity i = Identity; return i != null ? i.netId : default(NetworkInstanceId); } }
-        public NetworkConnection connectionToClient { get { NetworkIdentity i = Identity; return i != null ? i.connectionToClient : null; } }
-        public NetworkConnection connectionToServer { get { NetworkIdentity i = Identity; return i != null ? i.connectionToServer : null; } }
         public short playerControllerId { get { NetworkIdentity i = Identity; return i != null ? i.playerControllerId : (short)-1; } }
 
         public virtual void OnStartServer() { }

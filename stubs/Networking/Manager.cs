@@ -13,7 +13,6 @@ namespace UnityEngine.Networking
         public bool dontDestroyOnLoad = true;
         [NonSerialized] public NetworkClient client;
         [NonSerialized] bool serving;
-        public bool isNetworkActive { get { return serving || client != null; } }
 
         static NetworkManager() { NetLoop.Init(); }
 

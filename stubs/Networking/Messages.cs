@@ -9,7 +9,7 @@ namespace UnityEngine.Networking
 
     public class MsgType
     {
-        public const short Connect = 32, Disconnect = 33, Error = 34, Highest = 47;
+        public const short Connect = 32, Disconnect = 33, Error = 34;
     }
 
     public abstract class MessageBase
@@ -37,13 +37,9 @@ namespace UnityEngine.Networking
         readonly BinaryWriter w;
         public NetworkWriter() { w = new BinaryWriter(ms); }
         public byte[] ToArray() { w.Flush(); return ms.ToArray(); }
-        public void Write(byte v) { w.Write(v); }
         public void Write(short v) { w.Write(v); }
         public void Write(ushort v) { w.Write(v); }
-        public void Write(int v) { w.Write(v); }
-        public void Write(uint v) { w.Write(v); }
         public void Write(float v) { w.Write(v); }
-        public void Write(double v) { w.Write(v); }
         public void Write(bool v) { w.Write(v); }
         public void Write(string v)
         {
@@ -51,11 +47,8 @@ namespace UnityEngine.Networking
             if (b.Length > ushort.MaxValue) throw new IOException("NetworkWriter: string too long (" + b.Length + " bytes)");
             w.Write((ushort)b.Length); w.Write(b);
         }
-        public void Write(Vector2 v) { Write(v.x); Write(v.y); }
         public void Write(Vector3 v) { Write(v.x); Write(v.y); Write(v.z); }
         public void Write(Quaternion v) { Write(v.x); Write(v.y); Write(v.z); Write(v.w); }
-        public void Write(Color v) { Write(v.r); Write(v.g); Write(v.b); Write(v.a); }
-        public void Write(NetworkInstanceId v) { WritePackedUInt32(v.Value); }
         // 7 bits a byte, high bit set while more bytes follow
         public void WritePackedUInt32(uint v)
         {
@@ -68,13 +61,9 @@ namespace UnityEngine.Networking
     {
         readonly BinaryReader r;
         public NetworkReader(byte[] buffer) { r = new BinaryReader(new MemoryStream(buffer)); }
-        public byte ReadByte() { return r.ReadByte(); }
         public short ReadInt16() { return r.ReadInt16(); }
         public ushort ReadUInt16() { return r.ReadUInt16(); }
-        public int ReadInt32() { return r.ReadInt32(); }
-        public uint ReadUInt32() { return r.ReadUInt32(); }
         public float ReadSingle() { return r.ReadSingle(); }
-        public double ReadDouble() { return r.ReadDouble(); }
         public bool ReadBoolean() { return r.ReadBoolean(); }
         public string ReadString()
         {
@@ -83,11 +72,8 @@ namespace UnityEngine.Networking
             if (b.Length < n) throw new EndOfStreamException("NetworkReader: string past the end of the message");
             return Encoding.UTF8.GetString(b);
         }
-        public Vector2 ReadVector2() { return new Vector2(ReadSingle(), ReadSingle()); }
         public Vector3 ReadVector3() { return new Vector3(ReadSingle(), ReadSingle(), ReadSingle()); }
         public Quaternion ReadQuaternion() { return new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
-        public Color ReadColor() { return new Color(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
-        public NetworkInstanceId ReadNetworkId() { return new NetworkInstanceId(ReadPackedUInt32()); }
         public uint ReadPackedUInt32()
         {
             uint v = 0;

@@ -36,7 +36,6 @@ namespace UnityEngine.Networking
     {
         public short playerControllerId;
         public GameObject gameObject;
-        public NetworkIdentity unetView { get { return gameObject != null ? gameObject.GetComponent<NetworkIdentity>() : null; } }
     }
 
     public class NetworkConnection
@@ -98,7 +97,6 @@ namespace UnityEngine.Networking
     public class NetworkClient
     {
         public static readonly List<NetworkClient> allClients = new List<NetworkClient>();
-        public static bool active { get { return allClients.Count > 0; } }
         internal readonly Dictionary<short, NetworkMessageDelegate> handlers = new Dictionary<short, NetworkMessageDelegate>();
         /// <summary>This device's address as the server sees it. The game's own client (NetworkManager) has
         /// Network.player.ipAddress; other clients stand for other devices, each with its own loopback address.</summary>
@@ -153,7 +151,6 @@ namespace UnityEngine.Networking
         static NetworkServer() { NetLoop.Init(); }
         public static bool active { get; private set; }
         public static int listenPort { get; private set; }
-        public static bool localClientActive { get { return conns.Count > 0 && conns[0] != null; } }
         /// <summary>Indexed by connectionId; a disconnected client leaves a null slot.</summary>
         public static ReadOnlyCollection<NetworkConnection> connections { get { return conns.AsReadOnly(); } }
 
@@ -171,13 +168,6 @@ namespace UnityEngine.Networking
             bool ok = true;
             foreach (NetworkConnection c in conns.ToArray()) if (c != null) ok &= c.Send(msgType, msg);
             return ok;
-        }
-
-        public static bool SendToClient(int connectionId, short msgType, MessageBase msg)
-        {
-            if (connectionId >= 0 && connectionId < conns.Count && conns[connectionId] != null) return conns[connectionId].Send(msgType, msg);
-            Debug.LogError("Failed to send message to connection ID '" + connectionId + ", not found in connection list");
-            return false;
         }
 
         /// <summary>Stops listening: every client is disconnected and the handlers are dropped.</summary>
@@ -254,15 +244,6 @@ namespace UnityEngine.Networking
             conn.playerControllers.Add(new PlayerController { playerControllerId = playerControllerId, gameObject = player });
             id.Spawn(conn, playerControllerId);
             return true;
-        }
-
-        public static bool ReplacePlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId)
-        {
-            NetworkIdentity id = Identity(player, "ReplacePlayer");
-            if (id == null || conn == null) return false;
-            foreach (PlayerController p in conn.playerControllers.Where(p => p.playerControllerId == playerControllerId).ToArray())
-                if (p.unetView != null) p.unetView.Disown(); else conn.playerControllers.Remove(p);
-            return AddPlayerForConnection(conn, player, playerControllerId);
         }
 
         /// <summary>Destroys the connection's players and every object it has authority over.</summary>

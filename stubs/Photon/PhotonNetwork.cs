@@ -350,7 +350,6 @@ public static class PhotonNetwork
     }
 
     public static void LoadLevel(int levelNumber) { SyncScene(levelNumber); SceneManager.LoadScene(levelNumber); }
-    public static void LoadLevel(string levelName) { SyncScene(levelName); SceneManager.LoadScene(levelName); }
     static void SyncScene(object scene)
     {
         if (automaticallySyncScene && isMasterClient) current.SetCustomProperties(new Hashtable { { SceneKey, scene } });

@@ -65,7 +65,6 @@ public class PhotonPlayer
 public class RoomInfo
 {
     public string Name { get; protected set; }
-    public string name { get { return Name; } }
     public int MaxPlayers { get; set; }
     public int maxPlayers { get { return MaxPlayers; } set { MaxPlayers = value; } }
     public bool IsOpen { get; set; }

@@ -20,8 +20,6 @@ public class PhotonView : MonoBehaviour
     public void TransferOwnership(int newOwnerId) { ownerId = newOwnerId; }
     public void TransferOwnership(PhotonPlayer newOwner) { ownerId = newOwner.ID; }
 
-    public static PhotonView Find(int viewID) { return FindObjectsOfType<PhotonView>().FirstOrDefault(v => v.viewID == viewID); }
-
     /// <summary>Sends an RPC (logged in PhotonNetwork.sentRpcs); targets that include this client run it here.</summary>
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {

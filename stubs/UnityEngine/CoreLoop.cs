@@ -46,7 +46,6 @@ namespace UnityEngine
         }
 
         public static void RegisterScene(int index, string name, Action build) { scenes[index] = new KeyValuePair<string, Action>(name, build); }
-        public static int SceneCount { get { return scenes.Count; } }
         public static int SceneIndex(string name) { return scenes.Where(s => s.Value.Key == name).Select(s => s.Key).DefaultIfEmpty(-1).First(); }
         public static string SceneName(int index) { return scenes.ContainsKey(index) ? scenes[index].Key : ""; }
 
@@ -290,15 +289,12 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal readonly string method;
         internal object waiting;
         internal int frame;
         internal bool done;
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner; stack.Push(routine);
-            string n = routine.GetType().Name;
-            method = n.StartsWith("<") ? n.Substring(1, n.IndexOf('>') - 1) : n;
         }
         internal bool Started(IEnumerator e) { return stack.Contains(e); }
         internal static bool Ready(object w)
@@ -352,9 +348,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float timeScale { get; set; } = 1;
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float realtimeSinceStartup { get { return time; } }
     }
 
     public static class Debug
@@ -380,12 +373,10 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static string identifier = "com.quadatec.carfootball";
-        public static string version = "1.0";
         public static bool runInBackground;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "unity-data");
         public static int loadedLevel { get { return EngineHost.ActiveSceneIndex; } }
-        public static string loadedLevelName { get { return EngineHost.ActiveSceneName; } }
         public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
         public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return LoadLevelAdditiveAsync(EngineHost.SceneIndex(name)); }
@@ -419,18 +410,14 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
     public struct Scene
     {
         public int buildIndex { get; internal set; }
         public string name { get { return EngineHost.SceneName(buildIndex); } }
-        public bool IsValid() { return buildIndex >= 0; }
     }
 
     public static class SceneManager
     {
-        public static int sceneCountInBuildSettings { get { return EngineHost.SceneCount; } }
         public static Scene GetActiveScene() { return new Scene { buildIndex = EngineHost.ActiveSceneIndex }; }
         public static void LoadScene(int index) { EngineHost.RequestLoad(index, null); }
         public static void LoadScene(string name) { LoadScene(Index(name)); }

@@ -8,9 +8,7 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-    public enum RigidbodyConstraints { None = 0, FreezeRotation = 112, FreezeAll = 126 }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
+    public enum RigidbodyConstraints { None = 0, FreezeRotation = 112 }
 
     public partial class Rigidbody : Component
     {
@@ -18,19 +16,13 @@ namespace UnityEngine
         Vector3 v;
         // Setting a velocity wakes a sleeping body, as in the engine.
         public Vector3 velocity { get { return v; } set { v = value; if (value != Vector3.zero) sleeping = false; } }
-        public float mass = 1, drag, angularDrag = 0.05f, maxAngularVelocity = 7;
-        public bool useGravity = true, isKinematic, detectCollisions = true, freezeRotation;
+        public float mass = 1, drag, angularDrag = 0.05f;
+        public bool useGravity = true, isKinematic, freezeRotation;
         public RigidbodyConstraints constraints;
-        public RigidbodyInterpolation interpolation;
-        public CollisionDetectionMode collisionDetectionMode;
         bool sleeping;
         public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion r) { transform.rotation = r; }
         public void Sleep() { sleeping = true; velocity = angularVelocity = Vector3.zero; }
-        public void WakeUp() { sleeping = false; }
         public bool IsSleeping() { return sleeping; }
         public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
         {
@@ -44,7 +36,6 @@ namespace UnityEngine
                 default: velocity += f; break;
             }
         }
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
         public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(f), mode); }
         public void AddRelativeForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddRelativeForce(new Vector3(x, y, z), mode); }
         public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force)
@@ -52,7 +43,6 @@ namespace UnityEngine
             if (isKinematic) return;
             angularVelocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? t / (mode == ForceMode.Impulse ? mass : 1) : t * (Time.fixedDeltaTime / (mode == ForceMode.Force ? mass : 1));
         }
-        public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) { AddTorque(transform.TransformDirection(t), mode); }
         public void AddExplosionForce(float force, Vector3 pos, float radius, float upwards = 0, ForceMode mode = ForceMode.Force)
         {
             Vector3 d = transform.position - pos;
@@ -122,7 +112,6 @@ namespace UnityEngine
         public Vector3 size = Vector3.one;
         internal override Vector3 HalfExtents { get { Vector3 s = transform.lossyScale; return new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), Mathf.Abs(size.z * s.z)) * 0.5f; } }
     }
-    public partial class MeshCollider : BoxCollider { }
     public partial class Collider2D : Component
     {
         public bool isTrigger;
@@ -153,7 +142,6 @@ namespace UnityEngine
         public Vector3 relativeVelocity { get; internal set; }
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public struct RaycastHit
@@ -162,7 +150,6 @@ namespace UnityEngine
         public float distance;
         public Collider collider { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     [Serializable]
@@ -180,8 +167,6 @@ namespace UnityEngine
             if (i < 0) { names.Add(name); i = names.Count - 1; }
             return i;
         }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] : ""; }
-        public static int GetMask(params string[] layers) { return layers.Aggregate(0, (m, n) => m | 1 << NameToLayer(n)); }
     }
 
     public static class Physics
@@ -189,7 +174,6 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         public const int DefaultRaycastLayers = ~4, AllLayers = -1;
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
-        static readonly Dictionary<Collider, Rigidbody> noBody = new Dictionary<Collider, Rigidbody>();
 
         static IEnumerable<Collider> Colliders(int mask)
         {
@@ -318,15 +302,10 @@ namespace UnityEngine
             }
             return found;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit h; return Raycast(origin, direction, out h, maxDistance, layerMask);
-        }
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit, int layerMask = DefaultRaycastLayers)
         {
             return Raycast(start, end - start, out hit, (end - start).magnitude, layerMask);
         }
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) { RaycastHit h; return Linecast(start, end, out h, layerMask); }
         public static Collider[] OverlapSphere(Vector3 p, float radius, int layerMask = AllLayers)
         {
             return Colliders(layerMask).Where(c => (c.ClosestPoint(p) - p).sqrMagnitude <= radius * radius).ToArray();

@@ -38,16 +38,13 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { calls.Add(call); }
         public void AddPersistentListener(UnityAction call) { persistent.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
         public void Invoke() { foreach (var c in persistent.Concat(calls).ToArray()) ((UnityAction)c)(); }
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) { calls.Add(call); }
         public void AddPersistentListener(UnityAction<T0> call) { persistent.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
         public void Invoke(T0 arg0) { foreach (var c in persistent.Concat(calls).ToArray()) ((UnityAction<T0>)c)(arg0); }
     }
 }

@@ -29,7 +29,7 @@ namespace UnityEngine
         public AudioClip clip;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
         public float volume = 1f, pitch = 1f;
-        public bool loop, playOnAwake = true, mute;
+        public bool loop, playOnAwake = true;
         public int priority = 128;
         bool playing;
         float startTime;
@@ -72,12 +72,6 @@ namespace UnityEngine
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source)
-        {
-            name = source.name; shader = source.shader;
-            foreach (var kv in source.colors) colors[kv.Key] = kv.Value;
-            foreach (var kv in source.textures) textures[kv.Key] = kv.Value;
-        }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
@@ -111,57 +105,32 @@ namespace UnityEngine
 
     public class Font : Object { }
 
-    public class TextMesh : Component
-    {
-        public string text = "";
-        public Font font;
-    }
+    public class TextMesh : Component { }
 
-    // Renderer.material hands out this renderer's own copy of its shared material, made on first use.
     public class Renderer : Component
     {
         public bool enabled = true;
         public Material[] sharedMaterials = new Material[0];
-        bool[] own = new bool[0];
 
         public Material sharedMaterial
         {
             get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
-            set { sharedMaterials = new[] { value }; own = new bool[1]; }
-        }
-        public Material material
-        {
-            get { return materials.Length > 0 ? materials[0] : null; }
-            set { sharedMaterial = value; own[0] = true; }
-        }
-        public Material[] materials
-        {
-            get
-            {
-                if (own.Length != sharedMaterials.Length) Array.Resize(ref own, sharedMaterials.Length);
-                for (int i = 0; i < sharedMaterials.Length; i++)
-                    if (!own[i] && sharedMaterials[i] != null) { sharedMaterials[i] = new Material(sharedMaterials[i]) { name = sharedMaterials[i].name + " (Instance)" }; own[i] = true; }
-                return (Material[])sharedMaterials.Clone();
-            }
-            set { sharedMaterials = (Material[])value.Clone(); own = new bool[value.Length]; for (int i = 0; i < own.Length; i++) own[i] = true; }
+            set { sharedMaterials = new[] { value }; }
         }
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
 
     public class LineRenderer : Renderer { }
 
     public class LensFlare : Behaviour
     {
         public Color color = Color.white;
-        public float brightness = 1f;
     }
 
     public class Cloth : Component
     {
-        public bool enabled = true;
         public float damping;
     }
 
@@ -187,22 +156,10 @@ namespace UnityEngine
         }
     }
 
-    // Holds the state and parameters the scripts set; no clips are evaluated.
+    // No clips are evaluated.
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        readonly HashSet<string> triggers = new HashSet<string>();
-        public int currentStateHash { get; private set; }
-        public string currentStateName { get; private set; }
-
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { currentStateHash = stateNameHash; currentStateName = null; }
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { currentStateHash = StringToHash(stateName); currentStateName = stateName; }
-        public static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name) h = h * 31 + c; return h; } }
-        public void SetTrigger(string name) { triggers.Add(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
-        public bool IsTriggerSet(string name) { return triggers.Contains(name); }
-        public void SetBool(string name, bool value) { bools[name] = value; }
-        public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { }
     }
 
     // Gizmos are drawn only in the editor's scene view; here the calls are accepted and draw nothing.

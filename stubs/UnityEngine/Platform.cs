@@ -46,7 +46,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") { return Get(key, "string") ?? defaultValue; }
         public static bool HasKey(string key) { return Prefs().ContainsKey(key); }
         public static void DeleteKey(string key) { if (Prefs().Remove(key)) Save(); }
-        public static void DeleteAll() { Prefs().Clear(); Save(); }
         public static void Save()
         {
             string path = filePath, dir = Path.GetDirectoryName(Path.GetFullPath(path));
@@ -79,11 +78,6 @@ namespace UnityEngine
             object obj = New(type);
             Overwrite(json, obj);
             return obj;
-        }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null) throw new ArgumentNullException("objectToOverwrite");
-            if (!string.IsNullOrWhiteSpace(json)) Overwrite(json, objectToOverwrite);
         }
 
         static void Overwrite(string json, object obj)
@@ -214,7 +208,7 @@ namespace UnityEngine
         static object Default(Type t) { return t.IsValueType ? Activator.CreateInstance(t) : (t == typeof(string) ? "" : null); }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     // Axes, keys and buttons are set by the host. A key or button pressed or released between frames is
     // "down"/"up" during the next frame only.
@@ -231,20 +225,14 @@ namespace UnityEngine
 
         public static void SetAxis(string name, float value) { axes[name] = value; }
         public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
-        public static float GetAxisRaw(string name) { float v = GetAxis(name); return v > 0 ? 1f : v < 0 ? -1f : 0f; }
 
         public static void SetButtonDown(string name) { if (held.Add(name)) downAt[name] = NextFrame; }
-        public static void SetButtonUp(string name) { if (held.Remove(name)) upAt[name] = NextFrame; }
         public static void PressButton(string name) { SetButtonDown(name); held.Remove(name); upAt[name] = NextFrame; }
         public static bool GetButton(string name) { return held.Contains(name) || At(downAt, name); }
         public static bool GetButtonDown(string name) { return At(downAt, name); }
         public static bool GetButtonUp(string name) { return At(upAt, name); }
 
-        public static void HoldKey(KeyCode key) { SetButtonDown(Key(key)); }
-        public static void ReleaseKey(KeyCode key) { SetButtonUp(Key(key)); }
         public static void PressKey(KeyCode key) { PressButton(Key(key)); }
-        public static bool GetKey(KeyCode key) { return GetButton(Key(key)); }
-        public static bool GetKeyDown(KeyCode key) { return GetButtonDown(Key(key)); }
         public static bool GetKeyUp(KeyCode key) { return GetButtonUp(Key(key)); }
 
         public static void ResetInputAxes() { axes.Clear(); held.Clear(); downAt.Clear(); upAt.Clear(); }
@@ -277,7 +265,6 @@ namespace UnityEngine
         public bool isDone { get { return true; } }
         public string error { get; private set; }
         public byte[] bytes { get; private set; }
-        public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
 
         public WWW(string url)
         {
@@ -310,15 +297,10 @@ namespace UnityEngine
         class NoUser : ILocalUser
         {
             public bool authenticated { get { return false; } }
-            public string userName { get { return ""; } }
-            public string id { get { return "0"; } }
-            public void Authenticate(Action<bool> callback) { if (callback != null) callback(false); }
         }
         public static readonly ILocalUser localUser = new NoUser();
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { if (callback != null) callback(false); }
         public static void ReportScore(long score, string board, Action<bool> callback) { if (callback != null) callback(false); }
-        public static void ShowAchievementsUI() { Debug.Log("ShowAchievementsUI: no social platform"); }
-        public static void ShowLeaderboardUI() { Debug.Log("ShowLeaderboardUI: no social platform"); }
     }
 
     // The Android bridge: every call runs and answers an empty value (an empty object, "", an empty array,
@@ -342,8 +324,6 @@ namespace UnityEngine
 
         public void Call(string method, params object[] args) { Record(method, args); }
         public T Call<T>(string method, params object[] args) { Record(method, args); return Empty<T>(); }
-        public void CallStatic(string method, params object[] args) { Record(method, args); }
-        public T CallStatic<T>(string method, params object[] args) { Record(method, args); return Empty<T>(); }
         public T Get<T>(string field) { Record(field, null); return Empty<T>(); }
         public T GetStatic<T>(string field) { Record(field, null); return Empty<T>(); }
         public void Dispose() { }
@@ -360,8 +340,5 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         bool authenticated { get; }
-        string userName { get; }
-        string id { get; }
-        void Authenticate(Action<bool> callback);
     }
 }

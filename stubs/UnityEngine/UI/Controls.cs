@@ -122,20 +122,6 @@ namespace UnityEngine.UI
     public class ScrollRect : MonoBehaviour
     {
         public Scrollbar verticalScrollbar;
-        public Scrollbar horizontalScrollbar;
-        Vector2 m_Normalized;
-
-        // Positions follow the scrollbars when there are any, as the engine keeps them in step.
-        public float verticalNormalizedPosition
-        {
-            get { return verticalScrollbar != null ? verticalScrollbar.value : m_Normalized.y; }
-            set { m_Normalized.y = Mathf.Clamp01(value); if (verticalScrollbar != null) verticalScrollbar.value = value; }
-        }
-        public float horizontalNormalizedPosition
-        {
-            get { return horizontalScrollbar != null ? horizontalScrollbar.value : m_Normalized.x; }
-            set { m_Normalized.x = Mathf.Clamp01(value); if (horizontalScrollbar != null) horizontalScrollbar.value = value; }
-        }
     }
 
     public class Dropdown : Selectable
