@@ -372,7 +372,7 @@ namespace UnityEngine
         public static RuntimePlatform platform = RuntimePlatform.Android;
         public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-        public static string identifier = "com.quadatec.carfootball";
+        public static string identifier = "com.example.carfootball";
         public static bool runInBackground;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "unity-data");
