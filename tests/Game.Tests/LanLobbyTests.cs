@@ -170,11 +170,8 @@ namespace Game.Tests
             Assert.DoesNotContain("Game Starts", History);
         }
 
-        /// <summary>J11: all ready on both teams: the host counts down 4, 3... on every device and hands the players,
-        /// match time, local player and car to the match. (The 4 s countdown and the stadium load cannot finish
-        /// before the signature check quits.)</summary>
-        [Fact]
-        public void CountdownStartsWhenBothTeamsAreReady()
+        /// <summary>The host readies, then Bob joins the blue team ready: the countdown starts.</summary>
+        static LanDevice BothTeamsReady()
         {
             Lan.OpenMenu();
             Scenes.Click("HostButton");
@@ -183,6 +180,16 @@ namespace Game.Tests
             Lan.Run(0.1f);
             bob.Say(1, true);
             Lan.Run(0.15f);
+            return bob;
+        }
+
+        /// <summary>J11: all ready on both teams: the host counts down 4, 3... on every device and hands the players,
+        /// match time, local player and car to the match. (The 4 s countdown and the stadium load cannot finish
+        /// before the signature check quits.)</summary>
+        [Fact]
+        public void CountdownStartsWhenBothTeamsAreReady()
+        {
+            LanDevice bob = BothTeamsReady();
             Assert.Equal("\nGame Starts In 4 second", History.Substring(History.IndexOf('\n', 1)));
             Assert.Equal(2, Scenes.Wlan.MadPlayers.Count);
             Assert.True(Scenes.Wlan.Mplayer.islocal);
@@ -197,13 +204,7 @@ namespace Game.Tests
         [Fact]
         public void UnreadyingStopsTheCountdown()
         {
-            Lan.OpenMenu();
-            Scenes.Click("HostButton");
-            Scenes.Click("ReadyButton");
-            LanDevice bob = new LanDevice("Bob");
-            Lan.Run(0.1f);
-            bob.Say(1, true);
-            Lan.Run(0.15f);
+            LanDevice bob = BothTeamsReady();
             bob.Say(1, false);
             Lan.Run(1.1f);
             Assert.EndsWith("Game Starts In 4 second", History);
