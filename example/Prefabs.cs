@@ -91,6 +91,7 @@ public static partial class StadiumScenes
             GameObject g = new GameObject(name) { tag = "Ball" };
             Rigidbody rb = g.AddComponent<Rigidbody>();
             rb.mass = BallMass;
+            rb.isKinematic = true; // held until NetworkSphere.EnableCollider, 3 s after spawn
             g.AddComponent<SphereCollider>().radius = BallRadius;
             Src(g, "BallHit");
             ConstantForce up = g.AddComponent<ConstantForce>();
@@ -120,11 +121,13 @@ public static partial class StadiumScenes
     static GameObject Car(string name, int id, bool online)
     {
         GameObject g = new GameObject(name) { tag = "Player" };
-        g.AddComponent<Rigidbody>().mass = 1000;
+        Rigidbody body = g.AddComponent<Rigidbody>();
+        body.mass = 1000;
+        body.isKinematic = online; // held as a disabled FunCarController holds it, until its OnEnable at GO
         BoxCollider box = g.AddComponent<BoxCollider>();
         box.size = new Vector3(2f, 1f, 4f);
         box.center = new Vector3(0, 0.5f, 0);
-        Src(g, "Engine");
+        Src(g, "Engine").loop = true;
         Src(g, "Boost");
         // Online the car waits for the kickoff's GO (GameManagerOnline.GameStarting switches it on).
         g.AddComponent<FunCarController>().enabled = !online;

@@ -746,8 +746,8 @@ public class GameManagerOnline : Photon.MonoBehaviour
             else
                 prpleTeamExist = true;
         }
-        // Ends the match early as soon as either team has no players left.
-        if (!orngTeamExist || !prpleTeamExist)
+        // Ends the match early as soon as either team has no players left; a match already over is not ended again.
+        if ((!orngTeamExist || !prpleTeamExist) && !gameOver)
         {
             gameOver = true;
             TimeOver();
@@ -788,16 +788,16 @@ public class GameManagerOnline : Photon.MonoBehaviour
             PhotonNetwork.player.SetCustomProperties(RoomProp.CustomPropSet("SCORES", AwardsPlayer.AWP.GetDataString()));
         SyncPlayers();
 
-        //If ScoreBoard is not Visable
-        if (!scoreBoardPanel.activeInHierarchy)
-            return;
-
         // Players who left keep the goal value cached when they were last seen.
         foreach (var p in buffered_Players)
         {
             if (!p.leftGame)
                 p.goal = p.GetScore();
         }
+
+        //If ScoreBoard is not Visable
+        if (!scoreBoardPanel.activeInHierarchy)
+            return;
 
         if (scoreBoardPanel.activeInHierarchy)
         {

@@ -551,6 +551,7 @@ public class NetManOnline : Photon.MonoBehaviour
         if (if_roomName.text == string.Empty)
         {
             GenerateNotification("Enter Room Name!", 1, Color.red);
+            UI_Manager.Instance.ExitScreen("LOI");
             return;
         }
         RoomOptions ro = new RoomOptions();
@@ -1171,6 +1172,7 @@ public class NetManOnline : Photon.MonoBehaviour
                     gsmatchTime++;
             }
         }
+        RoomSettingUpdate();
     }
 
     /// <summary>

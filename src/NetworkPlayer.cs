@@ -1,14 +1,33 @@
 // The LAN car's network script (global NetworkPlayer, not UnityEngine.NetworkPlayer): wires up the local player's car,
 // starts the first kickoff (and on the host the kickoff ball), keeps the player's address and match score for the
-// scoreboard, and records on the host who touched the ball last (BallAuthority) so a goal has a scorer and the ball's
-// authority follows that car.
+// scoreboard (each device's own car sends its score to the host, which passes it on), and records on the host who
+// touched the ball last (BallAuthority) so a goal has a scorer and the ball's authority follows that car.
 using UnityEngine;
 using UnityEngine.Networking;
 
 public class NetworkPlayer : NetworkBehaviour
 {
+	public const short ScoreDataMsg = 61;
 	public AwardsPlayer.PlayerScore PlayerScoreData = new AwardsPlayer.PlayerScore ();
 	public string MyIP = string.Empty;
+
+	public class ScoreDataMessage : MessageBase
+	{
+		public uint netId;
+		public string data;
+
+		public override void Serialize (NetworkWriter writer)
+		{
+			writer.WritePackedUInt32 (netId);
+			writer.Write (data);
+		}
+
+		public override void Deserialize (NetworkReader reader)
+		{
+			netId = reader.ReadPackedUInt32 ();
+			data = reader.ReadString ();
+		}
+	}
 
 	SystemManager.madPlayers owner;
 	Vector3 spawnPosition;
@@ -60,6 +79,48 @@ public class NetworkPlayer : NetworkBehaviour
 		RefreshIP ();
 		if (AwardsPlayer.AWP && !GameManager.Instance.gameOver)
 			PlayerScoreData = JsonUtility.FromJson<AwardsPlayer.PlayerScore> (AwardsPlayer.AWP.GetDataString ());
+		// The host keeps each device's score data on that device's car and passes it on to the clients.
+		ScoreDataMessage m = new ScoreDataMessage { netId = netId.Value, data = JsonUtility.ToJson (PlayerScoreData) };
+		if (isServer)
+			NetworkServer.SendToAll (ScoreDataMsg, m);
+		else
+			NetworkManager.singleton.client.Send (ScoreDataMsg, m);
+	}
+
+	public override void OnStartServer ()
+	{
+		NetworkServer.RegisterHandler (ScoreDataMsg, OnServerScoreData);
+	}
+
+	public override void OnStartClient ()
+	{
+		if (NetworkManager.singleton && NetworkManager.singleton.client != null)
+			NetworkManager.singleton.client.RegisterHandler (ScoreDataMsg, OnClientScoreData);
+	}
+
+	static void OnServerScoreData (NetworkMessage msg)
+	{
+		ScoreDataMessage m = msg.ReadMessage<ScoreDataMessage> ();
+		if (KeepScoreData (m))
+			NetworkServer.SendToAll (ScoreDataMsg, m);
+	}
+
+	static void OnClientScoreData (NetworkMessage msg)
+	{
+		if (!NetworkServer.active)
+			KeepScoreData (msg.ReadMessage<ScoreDataMessage> ());
+	}
+
+	// Another device's car takes the data it sent; this device's own car keeps its own.
+	static bool KeepScoreData (ScoreDataMessage m)
+	{
+		foreach (NetworkPlayer p in FindObjectsOfType<NetworkPlayer> ()) {
+			if (p.netId.Value == m.netId && !p.isLocalPlayer) {
+				p.PlayerScoreData = JsonUtility.FromJson<AwardsPlayer.PlayerScore> (m.data);
+				return true;
+			}
+		}
+		return false;
 	}
 
 	public void ResetCarPosition ()

@@ -208,10 +208,7 @@ public class NetworkSphere : MonoBehaviour
                 if (PlayerTeam == 0 && BlueNormal >= 0.98f && GetCurrentSpeed() > 150f)
                 {
                     RaycastHit hitresult;
-                    // The second argument is passed as a direction though it is the goal's
-                    // position, so the ray only points at the goal when the ball lies near the
-                    // origin.
-                    Physics.Raycast(gameObject.transform.position, GoalpostBlue.transform.position, out hitresult, 550);
+                    Physics.Raycast(gameObject.transform.position, GoalpostBlue.transform.position - gameObject.transform.position, out hitresult, 550);
 
                     // A shot counts only if the ray, within 550 units, reaches a collider tagged
                     // "Target".
@@ -227,7 +224,7 @@ public class NetworkSphere : MonoBehaviour
                 if (PlayerTeam == 1 && OrangeNormal >= 0.98f && GetCurrentSpeed() > 150f)
                 {
                     RaycastHit hitresult;
-                    Physics.Raycast(gameObject.transform.position, GoalpostOrange.transform.position, out hitresult, 550);
+                    Physics.Raycast(gameObject.transform.position, GoalpostOrange.transform.position - gameObject.transform.position, out hitresult, 550);
 
                     if (hitresult.collider != null && hitresult.collider.gameObject.tag == "Target")
                     {
@@ -317,7 +314,7 @@ public class NetworkSphere : MonoBehaviour
                     if (PlayerTeam == 0 && BlueNormal >= 0.98f && GetCurrentSpeed() > 150f)
                     {
                         RaycastHit hitresult;
-                        Physics.Raycast(gameObject.transform.position, GoalpostBlue.transform.position, out hitresult, 550);
+                        Physics.Raycast(gameObject.transform.position, GoalpostBlue.transform.position - gameObject.transform.position, out hitresult, 550);
 
                         if (hitresult.collider != null && hitresult.collider.gameObject.tag == "Target")
                         {
@@ -331,7 +328,7 @@ public class NetworkSphere : MonoBehaviour
                     if (PlayerTeam == 1 && OrangeNormal >= 0.98f && GetCurrentSpeed() > 150f)
                     {
                         RaycastHit hitresult;
-                        Physics.Raycast(gameObject.transform.position, GoalpostOrange.transform.position, out hitresult, 550);
+                        Physics.Raycast(gameObject.transform.position, GoalpostOrange.transform.position - gameObject.transform.position, out hitresult, 550);
 
                         if (hitresult.collider != null && hitresult.collider.gameObject.tag == "Target")
                         {

@@ -75,14 +75,14 @@ public class BallTests : EngineTest
     }
 
     [Theory]
-    [InlineData(100f, 30f, false, "Save")]
-    [InlineData(50f, 30f, false, "ClearBall")]
-    [InlineData(0f, 45f, false, "Shot On Goal")]
-    [InlineData(100f, 30f, true, "")]
-    public void CarHitGivesAwardByGoalDistanceAndSpeed(float z, float speed, bool remoteCar, string award)
+    [InlineData(0f, 100f, 30f, false, "Save")]
+    [InlineData(0f, 50f, 30f, false, "ClearBall")]
+    [InlineData(18f, -50f, 45f, false, "Shot On Goal")]
+    [InlineData(0f, 100f, 30f, true, "")]
+    public void CarHitGivesAwardByGoalDistanceAndSpeed(float x, float z, float speed, bool remoteCar, string award)
     {
         AwardsPlayer awards = Stadium();
-        Rigidbody ball = Ball(new Vector3(0, 1, z));
+        Rigidbody ball = Ball(new Vector3(x, 1, z));
         EngineHost.Step(3.3f);
         NetworkConnection conn = remoteCar ? Rig.Guest() : NetworkServer.connections[0];
         HitTowardsBlue(Rig.Spawn(conn, new Vector3(0, 50, 0)), ball, speed);

@@ -19,6 +19,7 @@ namespace Game.Tests
         readonly List<int> clock = new List<int>(), powers = new List<int>();
         readonly List<M.NetGoal> goals = new List<M.NetGoal>();
         bool bobTalks = true;
+        AwardsPlayer.PlayerScore bobScore;
 
         static GameManager Gm { get { return GameManager.Instance; } }
         static ServerHandle Sh { get { return ServerHandle.Instance; } }
@@ -34,6 +35,8 @@ namespace Game.Tests
             m.PlayerId = bob.Client.connection.connectionId;
             m.PlayerCarId = 3;
             bob.Client.Send(M.MyMsgType._MadPlayer, m);
+            if (bobScore != null)
+                bob.Client.Send(NetworkPlayer.ScoreDataMsg, new NetworkPlayer.ScoreDataMessage { netId = Car(false).netId.Value, data = JsonUtility.ToJson(bobScore) });
         }
 
         void Start(int minutes = 5)
@@ -112,6 +115,7 @@ namespace Game.Tests
             Assert.Same(me.gameObject, Gm.Player);
             Assert.Same(me.transform, Camera.main.GetComponent<RLCamera>().target);
             Near(new Vector3(0, StadiumScenes.BallRadius, 0), Ball.transform.position);
+            Assert.True(Ball.GetComponent<Rigidbody>().isKinematic);
             Assert.Equal("2:00", Clock);
             string count = "";
             for (int i = 0; i < 40 && Gm.gamePause; i++) { Run(0.1f); if (!count.EndsWith(Gm.Txt_Timer.text)) count += Gm.Txt_Timer.text; }
@@ -119,6 +123,8 @@ namespace Game.Tests
             Assert.True(me.GetComponent<FunCarController>().enabled);
             Run(3f);
             Assert.Equal("1:57", Clock);
+            Assert.False(Ball.GetComponent<Rigidbody>().isKinematic);
+            Assert.True(me.GetComponent<CarSound>().ad[0].isPlaying);
             Assert.Equal(new[] { 119, 118, 117 }, clock);
             while (!Gm.NotificationObject.activeSelf && Time.time < 70f) Run(0.5f);
             Assert.Equal(("1:00", "1 MINUTE LEFT!"), (Clock, Gm.NotificationText.text));
@@ -153,6 +159,7 @@ namespace Game.Tests
             List<string> notes = new List<string>();
             foreach (float goal in new[] { StadiumScenes.Half, -StadiumScenes.Half })
             {
+                while (!Ball || Ball.GetComponent<Rigidbody>().isKinematic) Run(0.5f);   // the new ball is let go
                 BobTouches();
                 Shoot(goal);
                 Run(2f);
@@ -272,12 +279,16 @@ namespace Game.Tests
         }
 
         /// <summary>Time up after the host's goal: victory with its awards and XP bar, the scoreboard at 7 s, the LAN
-        /// stats saved, the menu at 15 s. The winner's +75xp must be in the total and the host, top scorer, is MVP.</summary>
+        /// stats saved, the menu at 15 s. The winner's +75xp must be in the total. Bob's device sends its score data each
+        /// second: his row shows it, and he, top scorer, gets the MVP badge; the host passes its own data on to him.</summary>
         [Fact]
         public void TimeUpShowsResultsScoreboardSavesStatsAndReturnsToMenu()
         {
             Start();
+            var hostScores = new List<AwardsPlayer.PlayerScore>();
+            bob.Client.RegisterHandler(NetworkPlayer.ScoreDataMsg, m => hostScores.Add(JsonUtility.FromJson<AwardsPlayer.PlayerScore>(m.ReadMessage<NetworkPlayer.ScoreDataMessage>().data)));
             Kickoff();
+            bobScore = new AwardsPlayer.PlayerScore { PlayerName = "Bob", saves = 2, shots = 1, Score = 150, ClientRtt = 150 };
             Drive(Gm.Player, Vector3.zero, () => Ball.GetComponent<BallAuthority>().OrangePlayerIP == "127.0.0.1");
             Shoot(-StadiumScenes.Half);
             Run(3f);
@@ -302,10 +313,12 @@ namespace Game.Tests
             ScoreDataIngame mine = Gm.InGameScorePosOrange.GetComponentInChildren<ScoreDataIngame>();
             ScoreDataIngame his = Gm.InGameScorePosBlue.GetComponentInChildren<ScoreDataIngame>();
             Assert.Equal(new[] { Scenes.Wlan.PlayerName, "1", "0", "0", "100", "0" }, new[] { mine.PlayerName, mine.PlayerGoals, mine.Saves, mine.Shots, mine.Score, mine.PlayerPing_val }.Select(t => t.text));
-            Assert.Equal(new[] { "Bob", "0", "0", "0", "0" }, new[] { his.PlayerName, his.PlayerGoals, his.Saves, his.Shots, his.Score }.Select(t => t.text));
+            Assert.Equal(new[] { "Bob", "0", "2", "1", "150", "150" }, new[] { his.PlayerName, his.PlayerGoals, his.Saves, his.Shots, his.Score, his.PlayerPing_val }.Select(t => t.text));
             Assert.Equal((1f, Color.green), (mine.PlayerPing.fillAmount, mine.PlayerPing.color));
-            Assert.True(mine.Mvp.enabled);
-            Assert.False(his.Mvp.enabled);
+            Assert.Equal((0.498f, Color.yellow), (his.PlayerPing.fillAmount, his.PlayerPing.color));
+            Assert.False(mine.Mvp.enabled);
+            Assert.True(his.Mvp.enabled);
+            Assert.Equal(100, hostScores.Last(x => x.PlayerName == Scenes.Wlan.PlayerName).Score);
             Assert.Equal(his.BlueColor, his.PlayerBG.color);
 
             ProfileManager.PlayerProfile saved = JsonUtility.FromJson<ProfileManager.PlayerProfile>(PlayerPrefs.GetString("Pstats"));

@@ -168,7 +168,9 @@ namespace Game.Tests
             Host("Arena");
             Text map = Part(4, "GameSettingsMap").GetComponent<Text>();
             for (int i = 0; i < 5; i++) Scenes.Click("GameSetting01");
+            EngineHost.Step(1.05f);   // the player list's refresh reads the room's stadium back
             Assert.Equal("CLOUD MATRIX", map.text);
+            Assert.Equal("5", PhotonNetwork.room.CustomProperties["stadium"] + "");
             for (int i = 0; i < 5; i++) Scenes.Click("GameSetting00");
             Assert.Equal("MOSAIC PARK", map.text);
         }

@@ -86,6 +86,8 @@ namespace Game.Tests
             EngineHost.Step(1f);
             Assert.Equal("GO", Countdown);
             Assert.False(Gm.gamePause);
+            Assert.Equal(GameObject.Find("OrangeSpawn0").transform.position, car.transform.position);
+            Assert.False(car.GetComponent<Rigidbody>().isKinematic);
         }
 
         static void Kickoff(params string[] others)
@@ -309,14 +311,13 @@ namespace Game.Tests
         [Fact]
         public void LeaverKeepsGoalsOnBoardEmptyTeamEndsMatchAndQuitLeavesForMenu()
         {
-            Room room = Lobby(3, Team.red, true, ("Bob", Team.blue, 0), ("Dan", Team.blue, 1));
-            Kickoff("Bob", "Dan");
+            Room room = Lobby(3, Team.red, true, ("Bob", Team.blue, 0), ("Dan", Team.blue, 1), ("Cid", Team.red, 1));
+            Kickoff("Bob", "Dan", "Cid");
             PhotonPlayer bob = Other("Bob");
             bob.AddScore(2);
-            Scenes.Click("ScoreBoardButton");
             EngineHost.Step(1.1f);
-            Assert.Equal("2", Row("PurpleRows", "Bob").Find("Goals").GetComponent<Text>().text);
             room.RemovePlayer(bob);
+            Scenes.Click("ScoreBoardButton");
             EngineHost.Step(2.1f);
             Assert.False(Gm.gameOver);
             string kept = Row("PurpleRows", "Bob")?.Find("Goals").GetComponent<Text>().text;
@@ -324,11 +325,14 @@ namespace Game.Tests
             EngineHost.Step(0.1f);
             Assert.True(Gm.gameOver);
             Assert.True(Shown("AwardsBoard"));
+            room.RemovePlayer(Other("Cid"));   // after the end: the match is not ended again
+            EngineHost.Step(0.1f);
+            Assert.Equal(1, ProfileManager.Instance.Pstats.PlayerMatchPlayed);
             Scenes.Click("QuitButton");
             Scenes.Click("QuitYes");
             Assert.True(EngineHost.StepUntil(() => EngineHost.ActiveSceneIndex == Scenes.MainMenu, 0.1f));
             Assert.False(PhotonNetwork.inRoom);
-            Assert.Equal("2", kept);   // Bob's row stays after he left
+            Assert.Equal("2", kept);   // Bob's row keeps his goals after he left
         }
     }
 }

@@ -107,6 +107,7 @@ namespace Game.Tests
             Text note = Rows(Ui.Canvas.transform.Find("Notifications")).Single().GetComponentInChildren<Text>();
             Assert.Equal("Enter Room Name!", note.text);
             Assert.Equal(Color.red, note.color);
+            Assert.False(Shown("LOI"));
             Assert.False(PhotonNetwork.inRoom);
             Assert.Empty(PhotonNetwork.GetRoomList());
         }
