@@ -204,11 +204,11 @@ public static partial class StadiumScenes
     {
         GameObject g = Obj(name, null);
         g.tag = "Target";
-        g.transform.position = new Vector3(0, 0, z);
+        g.transform.position = new Vector3(0, 4f, z);   // the middle of the goal mouth, where shots on goal are aimed
         BoxCollider box = g.AddComponent<BoxCollider>();
         box.isTrigger = true;
         box.size = new Vector3(24f, 12f, 8f);
-        box.center = new Vector3(0, 4f, Mathf.Sign(z) * 4f);
+        box.center = new Vector3(0, 0, Mathf.Sign(z) * 4f);
         Src(g, "GoalHorn");
         GoalPost p = g.AddComponent<GoalPost>();
         p.TeamId = team;

@@ -109,6 +109,9 @@ public class NetworkTimerOnline : Photon.MonoBehaviour
         }
         else if (s <= 0)
         {
+            // Every player whose clock reaches zero sends one; the match ends once.
+            if (GameManagerOnline.Instance.gameOver)
+                return;
             GameManagerOnline.Instance.gameOver = true;
             Minutes = 0;
             Seconds = 0;

@@ -130,15 +130,22 @@ namespace Game.Tests
             Assert.Equal(("1:00", "1 MINUTE LEFT!"), (Clock, Gm.NotificationText.text));
         }
 
-        /// <summary>The host's goal (award), Bob's goal (notification) and Bob's own goal: the last car to touch the
-        /// ball scores; score texts, the goal message to the devices, the round restarting 3 s later.</summary>
+        /// <summary>The host's boosted shot from the centre line at a ball lying on the pitch and his goal (both awards),
+        /// Bob's goal (notification) and Bob's own goal: the last car to touch the ball scores; score texts, the goal
+        /// message to the devices, the round restarting 3 s later.</summary>
         [Fact]
         public void GoalsScoreForTheLastToucherAndRestartTheRound()
         {
             Start();
             Kickoff();
             GameObject me = Gm.Player, other = Car(false).gameObject;
-            Drive(me, Vector3.zero, () => Ball.GetComponent<BallAuthority>().OrangePlayerIP == "127.0.0.1");
+            Ball.transform.position = new Vector3(6, StadiumScenes.BallRadius, -40);   // lying off-centre
+            me.transform.position = new Vector3(10, me.transform.position.y, 0);   // on the centre line, in line with the blue goal
+            me.transform.LookAt(new Vector3(0, me.transform.position.y, -StadiumScenes.Half));
+            Input.SetAxis("Vertical", 1f);
+            Input.SetButtonDown("Boost");
+            Assert.True(EngineHost.StepUntil(() => Ball.GetComponent<BallAuthority>().OrangePlayerIP == "127.0.0.1", 3f));
+            Input.ResetInputAxes();
             Assert.Equal((int)me.GetComponent<NetworkIdentity>().netId.Value, Ball.GetComponent<BallAuthority>().OwnerId);
             Shoot(-StadiumScenes.Half);
             Assert.True(EngineHost.StepUntil(() => Sh.OrangeTeamScore == 1, 2f));
@@ -152,7 +159,7 @@ namespace Game.Tests
             Assert.False(Gm.gamePause);
             Run(2.5f);
             Assert.True(Gm.gamePause);
-            Assert.Equal(1, AwardsPlayer.AWP.GoalScore_Count); // the goal award was shown
+            Assert.Equal((1, 1), (AwardsPlayer.AWP.ShotOnGoalGoalScore_Count, AwardsPlayer.AWP.GoalScore_Count)); // both awards were shown
             Near(new Vector3(-20, 0, 60), me.transform.position);
             Assert.Equal(Vector3.zero, me.GetComponent<Rigidbody>().velocity);
 

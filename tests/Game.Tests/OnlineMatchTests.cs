@@ -156,6 +156,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "0", "10" }, new[] { Text("Minutes"), Text("Seconds") });
             Assert.Equal(new[] { 50, 40, 30, 20, 10 }, TimeSyncs);
             Assert.True(EngineHost.StepUntil(() => Gm.gameOver, 11f));
+            GameObject.Find("NetworkTimer").GetComponent<PhotonView>().RpcFrom(bob, "TimeSync", 0);   // Bob's own zero, just after ours
             EngineHost.Frame();
             Assert.Equal(new[] { "0", "00" }, new[] { Text("Minutes"), Text("Seconds") });
             Assert.Equal(0, TimeSyncs.Last());
