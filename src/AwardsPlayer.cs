@@ -339,6 +339,7 @@ public class AwardsPlayer : MonoBehaviour
     {
         // Slot per award type; each starts at load time, so no award can be queued within
         // TimeThroseld seconds of load.
+        Timestamps.Clear();
         for (int i = 0; i < 7; i++)
         {
             Timestamps.Add(Time.timeSinceLevelLoad);

@@ -18,7 +18,7 @@ public class Balltraining : MonoBehaviour {
         {
             GetComponent<Rigidbody>().isKinematic = true;
             transform.position = TrainingManager.Instance.AttackRecord[Mathf.Clamp(TrainingManager.Instance.WaveID, 0, 19)].BallPosition.position;
-            transform.LookAt(TrainingManager.Instance.AttackRecord[TrainingManager.Instance.WaveID].TargetPosition);
+            transform.LookAt(TrainingManager.Instance.AttackRecord[Mathf.Clamp(TrainingManager.Instance.WaveID, 0, 19)].TargetPosition);
         }
     }
     void OnDestroy()

@@ -75,11 +75,11 @@ public class CamSmoothLookAt : MonoBehaviour
 
             float moveDistance = moveSpeed * Time.deltaTime;
 
-            m_Pos += Input.GetAxis("Vertical") * transform.right * moveDistance;
+            m_Pos += Input.GetAxis("Horizontal") * transform.right * moveDistance;
             m_Pos += Input.GetAxis("Fire1") * transform.up * moveDistance;
             // Forward motion is flattened to the ground plane so pitching the camera never moves
             // it up or down.
-            m_Pos += Input.GetAxis("Horizontal") * new Vector3(transform.forward.x, 0.0f, transform.forward.z).normalized * moveDistance;
+            m_Pos += Input.GetAxis("Vertical") * new Vector3(transform.forward.x, 0.0f, transform.forward.z).normalized * moveDistance;
 
             transform.position = Vector3.Lerp(transform.position, m_Pos, moveDamping * Time.deltaTime);
 

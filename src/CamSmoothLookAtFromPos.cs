@@ -141,7 +141,7 @@ public class CamSmoothLookAtFromPos : MonoBehaviour
         if (rigid)
         {
             Gizmos.color = Color.red;
-            Gizmos.DrawLine(transform_.position, rigid.transform.position);
+            Gizmos.DrawLine(transform.position, rigid.transform.position);
         }
     }
 

@@ -376,8 +376,8 @@ public class NetworkSphere : MonoBehaviour
             }
             float fForce = 0;
             // Horizontal push factor grows 0.01 per km/h from 0.5, e.g. 100 km/h gives 1.5; above
-            // 220 km/h it is fixed at 2.0.
-            if (BallhitMagnitude.magnitude * 3.6f > 220) { fForce = 2.0f; }
+            // 220 km/h it is fixed at 2.7.
+            if (BallhitMagnitude.magnitude * 3.6f > 220) { fForce = 2.7f; }
             else { fForce = 0.50f + BallhitMagnitude.magnitude * 3.6f * 0.01f; }
             // The extra push applies only when the car is over 90 km/h with at least one tyre on
             // the ground, so aerial hits rely on plain physics.

@@ -39,7 +39,8 @@ public class ParticleSystemPlayer : MonoBehaviour
             particle.Play();
         }
 
-        // Stops every system 0.8 seconds later; a new push before then schedules another stop.
+        // Stops every system 0.8 seconds later; a new push before then replaces the earlier stop.
+        CancelInvoke("StopParticleSystemForOnce");
         Invoke("StopParticleSystemForOnce",0.8f);
     }
 

@@ -350,7 +350,7 @@ public class UI_Manager : MonoBehaviour
     IEnumerator LoadLevelsAdditive()
     {
         AsyncOperation async = Application.LoadLevelAdditiveAsync("Level1");
-        yield return new WaitUntil(()=>!async.isDone);
+        yield return new WaitUntil(()=>async.isDone);
     }
     /// <summary>
     /// The ConstantForce on the showcase car is enabled only while the home screen (id 0) is the
@@ -650,6 +650,7 @@ public class UI_Manager : MonoBehaviour
             if (!PhotonNetwork.connectedAndReady)
             {
                 EnterScreen("E404");
+                ExitScreen("LOI");
             }
             else
             {
@@ -818,12 +819,12 @@ public class UI_Manager : MonoBehaviour
     }
     /// <summary>
     /// Scroll target: each page is about 0.3342 of the scrollbar range. For example, page 2 gives
-    /// 0.6684, and page 3 gives about 1.0 (1.0026, which the scrollbar clamps).
+    /// 0.6684, and page 3 gives 1.0 (1.0026, clamped to the scrollbar's range).
     /// </summary>
     IEnumerator ScreenLearper(int target)
     {
         _RunningLerp = true;
-        float LearpLHS = target * 0.3342f;
+        float LearpLHS = Mathf.Clamp01(target * 0.3342f);
         float Learptime = 0;
         while (ScrollHorizontal.value != LearpLHS)
         {
@@ -915,9 +916,10 @@ public class UI_Manager : MonoBehaviour
         {
             _CarPriceText.text = CurrentSelectedCar.CarCurrency1 + "";
             _CarLockParent.SetActive(true);
-            // Listeners are cleared before adding, so one press buys only the shown car.
+            // Listeners are cleared before adding, so one press buys only the car whose price is shown.
             _CarPurchasButton.onClick.RemoveAllListeners();
-            _CarPurchasButton.onClick.AddListener(() => CarPurchseProcess(CurrentSelectedCar.CarID, CurrentSelectedCar.CarCurrency1));
+            QuadatecCar _car = CurrentSelectedCar;
+            _CarPurchasButton.onClick.AddListener(() => CarPurchseProcess(_car.CarID, _car.CarCurrency1));
         }
         CarnameText.text = CurrentSelectedCar.CarName;
     }
@@ -970,7 +972,8 @@ public class UI_Manager : MonoBehaviour
             _CarPriceText.text = CurrentSelectedCar.CarCurrency1 + "";
             _CarLockParent.SetActive(true);
             _CarPurchasButton.onClick.RemoveAllListeners();
-            _CarPurchasButton.onClick.AddListener(() => CarPurchseProcess(CurrentSelectedCar.CarID, CurrentSelectedCar.CarCurrency1));
+            QuadatecCar _car = CurrentSelectedCar;
+            _CarPurchasButton.onClick.AddListener(() => CarPurchseProcess(_car.CarID, _car.CarCurrency1));
         }
         CarnameText.text = CurrentSelectedCar.CarName;
     }

@@ -36,6 +36,10 @@ public class WheelRotate : NetworkBehaviour
 
 	private void Start()
 	{
+		if (!PhotonNetwork.inRoom && base.transform.root.GetComponent<NetworkIdentity>().isLocalPlayer)
+		{
+			base.enabled = false;
+		}
 	}
 
 	private void Update()

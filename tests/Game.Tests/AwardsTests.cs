@@ -13,7 +13,6 @@ public class AwardsTests : EngineTest
     public static AwardsPlayer Board()
     {
         Rig.Ui<LocalizationLang>("Localization");
-        AwardsPlayer.Timestamps.Clear(); // a new process: the static list is filled by the first Start only
         AwardsPlayer a = Rig.Ui<AwardsPlayer>("AwardsPlayer");
         a.AwardImage = Rig.Ui<Image>("AwardImage"); a.AwardText = Rig.Ui<Text>("AwardText"); a.AwardAmountText = Rig.Ui<Text>("AwardAmount");
         a.AwardPlayer = Rig.Ui<Animator>("AwardAnimation"); a.AwardSoundPlayer = Rig.Ui<AudioSource>("AwardSound"); a.AwardSoundPlayer.clip = Rig.Clip("award");
@@ -71,6 +70,11 @@ public class AwardsTests : EngineTest
         a.ShowGoal(); a.ShowGoal(); a.ShowGoal();
         a.ShowSaveGoal();
         Assert.Equal(new[] { 6, 6, 2, 2, 2 }, a.TaskQueue.ToArray());
+        EngineHost.RegisterScene(2, "Stadium", () => a = Board()); // the next match
+        EngineHost.LoadScene(2);
+        EngineHost.Step(3.5f);
+        a.ShowClearBall();
+        Assert.Equal(new[] { 6 }, a.TaskQueue.ToArray());
     }
 
     [Theory]

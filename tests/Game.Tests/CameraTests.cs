@@ -90,7 +90,7 @@ public class CameraTests : EngineTest
         camera.fieldOfView = 40;
         CamSmoothLookAt look = go.AddComponent<CamSmoothLookAt>();
         look.target = Ball(new Vector3(0, 0, 10));
-        Input.SetAxis("Vertical", 1);
+        Input.SetAxis("Horizontal", 1);
         Input.SetAxis("Fire", 1);
         EngineHost.Step(3);
         Assert.True(go.transform.position.x > 3);

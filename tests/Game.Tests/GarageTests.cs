@@ -20,7 +20,7 @@ namespace Game.Tests
             Assert.Equal(1, Reloaded().PlayerSelectedCar);
         }
 
-        /// <summary>The buy button buys the car shown last, for its price, only when the coins cover it.</summary>
+        /// <summary>The buy button buys the car whose price it shows, only when the coins cover it.</summary>
         [Theory]
         [InlineData(6000, true)]
         [InlineData(5999, false)]
@@ -33,6 +33,7 @@ namespace Game.Tests
             Scenes.Click("Car4Button");
             Assert.True(Ui._CarLockParent.activeSelf);
             Assert.Equal("6000", Ui._CarPriceText.text);
+            for (int i = 0; i < 3; i++) Scenes.Click("PreviousCar"); // to the owned car 1, the panel left as it was
             Scenes.Click("BuyCarButton");
             Assert.Equal(bought ? 4 : 1, P.PlayerSelectedCar);
             ProfileManager.PlayerProfile saved = Reloaded();

@@ -16,7 +16,6 @@ namespace Game.Tests
         {
             EngineHost.EchoLog = false;
             EngineHost.Reset(DataDir);
-            AwardsPlayer.Timestamps.Clear();   // the awards' throttle times outlive a match, not a start of the game
         }
 
         public void Dispose()

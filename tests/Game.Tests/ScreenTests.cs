@@ -56,6 +56,19 @@ namespace Game.Tests
             Assert.False(EngineHost.QuitRequested);
         }
 
+        /// <summary>The page scroll ends at the last page and leaves the scrollbar to the player.</summary>
+        [Fact]
+        public void PageScrollEndsAtTheLastPage()
+        {
+            OpenMenu();
+            Ui.ChangeScreenLerp(3);
+            EngineHost.Step(1.86f); // the snap comes after 1.8 s, before the menu quits at 2 s
+            Assert.Equal(1, Ui.ScrollHorizontal.value);
+            Ui.ScrollHorizontal.value = 0.5f;
+            EngineHost.Frame();
+            Assert.Equal(0.5f, Ui.ScrollHorizontal.value);
+        }
+
         /// <summary>When a back action leaves no screen shown, the menu returns home.</summary>
         [Fact]
         public void NoScreenLeftReturnsHome()

@@ -117,7 +117,8 @@ namespace Game.Tests
         }
 
         /// <summary>Defence waves from records 10-19 with a 6 s countdown: a saved ball that survives completes the
-        /// wave, one that goes in twice skips it; five of ten make 50 %, red.</summary>
+        /// wave, one that goes in twice skips it; five of ten make 50 %, red. A goal after the last wave brings a ball
+        /// aimed as that wave's.</summary>
         [Fact]
         public void DefenceWavesCompleteBySurviving()
         {
@@ -125,16 +126,20 @@ namespace Game.Tests
             EngineHost.Step(1f);
             Scenes.Click("DefenceButton");
             for (int wave = 1; wave <= 10; wave++)
-                for (int tries = wave <= 5 ? 1 : 2; tries > 0; tries--)
+                for (int tries = wave > 5 ? 1 : 2; tries > 0; tries--)
                 {
                     Rigidbody b = Launched(wave, "6");
                     Assert.Equal(Tm.AttackRecord[wave + 9].BallPosition.position, b.position);
-                    if (wave <= 5) b.velocity = -b.velocity; // the save
-                    Assert.True(EngineHost.StepUntil(() => wave <= 5 ? Tm.TimerTx.text == "0" : !b, 8f));
+                    if (wave > 5) b.velocity = -b.velocity; // the save
+                    Assert.True(EngineHost.StepUntil(() => wave > 5 ? Tm.TimerTx.text == "0" : !b, 8f));
                 }
             Assert.True(EngineHost.StepUntil(() => Tm.ScreeNcompleted.activeSelf, 8f));
             Assert.Equal(("50%", Color.red), (Tm.PerTXT.text, Tm.PerTXT.color));
             Assert.Equal(0, Saved.Defence);
+            Rigidbody last = Ball.GetComponent<Rigidbody>();
+            last.velocity = (new Vector3(0, 4f, StadiumScenes.Half + 4f) - last.position) / 0.8f + new Vector3(0, 4f, 0);
+            Assert.True(EngineHost.StepUntil(() => !last && Ball && Ball.GetComponent<Balltraining>(), 5f));
+            Assert.True((Ball.transform.forward - (Tm.AttackRecord[19].TargetPosition.position - Ball.transform.position).normalized).magnitude < 0.01f);
         }
 
         /// <summary>Free play picked during a drill ends the drill: no more waves, the ball left to the player.</summary>
