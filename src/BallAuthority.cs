@@ -94,7 +94,8 @@ public class BallAuthority : NetworkBehaviour
 
 	private void ManualCheck()
 	{
-		string address = GetComponent<NetworkIdentity>().clientAuthorityOwner.address;
+		// With no client holding authority the owner address is empty.
+		string address = GetComponent<NetworkIdentity>().clientAuthorityOwner?.address ?? string.Empty;
 		if (address != ClientAO)
 		{
 			BS.canInterpolate = true;

@@ -65,6 +65,7 @@ public class GameManager : MonoBehaviour
 	public bool IsTrainning;
 	public Button[] AfterGameDisableButtons;
 	IEnumerator startRound;
+	IEnumerator restartGame;
 	Cloth[] CarFlags;
 	bool BsLock = true;
 
@@ -246,7 +247,8 @@ public class GameManager : MonoBehaviour
 
 	public void EventGoal ()
 	{
-		StartCoroutine (RestartGame ());
+		restartGame = RestartGame ();
+		StartCoroutine (restartGame);
 	}
 
 	IEnumerator RestartGame ()
@@ -263,7 +265,10 @@ public class GameManager : MonoBehaviour
 		Instance.RoundOver ();
 		Instance.RestartRound ();
 		Player.GetComponent<NetworkPlayer> ().ResetCarPosition ();
-		StopCoroutine (RestartGame ());
+		// A goal's pending restart is dropped, as the round has just restarted.
+		if (restartGame != null) {
+			StopCoroutine (restartGame);
+		}
 	}
 
 	public void ExitRoom ()
@@ -317,8 +322,8 @@ public class GameManager : MonoBehaviour
 		foreach (var item in Wlan_management.Instance.MadPlayers) {
 			NetworkPlayer pd = new NetworkPlayer ();
 			foreach (var item1 in x) {
-				// Matches by IP substring; with no match pd stays a new empty player.
-				if (item1.MyIP.Contains (item.PlayerIp)) {
+				// Matches by IP; with no match pd stays a new empty player.
+				if (item1.MyIP == item.PlayerIp) {
 					pd = item1;
 				}
 			}
@@ -408,6 +413,11 @@ public class GameManager : MonoBehaviour
 			if (i == 0) {
 				wonExtraOne = true;
 				ProfileManager.Instance.Pstats.PlayerLocalMatchWins++;
+				foreach (var item in Wlan_management.Instance.MadPlayers) {
+					if (item.PlayerIp == Wlan_management.Instance.Mplayer.PlayerIp && item.isMVP) {
+						ProfileManager.Instance.Pstats.PlayerLocalMVP++;
+					}
+				}
 			} else {
 				ProfileManager.Instance.Pstats.PlayerLocalMatchLoses++;
 			}
@@ -417,9 +427,9 @@ public class GameManager : MonoBehaviour
 				wonExtraOne = true;
 				ProfileManager.Instance.Pstats.PlayerLocalMatchWins++;
 				foreach (var item in Wlan_management.Instance.MadPlayers) {
-					if (item.PlayerIp.Contains (Wlan_management.Instance.Mplayer.PlayerIp) && item.isMVP) {
-						// The MVP count goes up only on a blue win or a draw, and the MVP flag
-						// only on a draw.
+					if (item.PlayerIp == Wlan_management.Instance.Mplayer.PlayerIp && item.isMVP) {
+						// The MVP count goes up on a win or a draw, and the MVP flag only on a
+						// draw.
 						ProfileManager.Instance.Pstats.PlayerLocalMVP++;
 					}
 				}
@@ -430,7 +440,7 @@ public class GameManager : MonoBehaviour
 		} else {
 			AwardsPlayer.AWP.isDraw = true;
 			foreach (var item in Wlan_management.Instance.MadPlayers) {
-				if (item.PlayerIp.Contains (Wlan_management.Instance.Mplayer.PlayerIp) && item.isMVP) {
+				if (item.PlayerIp == Wlan_management.Instance.Mplayer.PlayerIp && item.isMVP) {
 					ProfileManager.Instance.Pstats.PlayerLocalMVP++;
 					MVP = true;
 				}

@@ -58,7 +58,9 @@ public class NetworkTimer : MonoBehaviour {
             }
             else
             {
-                GameManager.Instance.gameOver = true;
+                // No time left: the match ends as at zero, on the host and on the clients.
+                Wlan_management.Instance.SendTimeToAll(0);
+                TimeSync(0);
             }
         }
         else

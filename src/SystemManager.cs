@@ -384,8 +384,8 @@ public class SystemManager : MonoBehaviour
     }
     /// <summary>
     /// Data is "n$key" to step forward or "p$key" to step back through a setting. For "mp", a
-    /// caller-supplied altctr other than the default 99 sets the player cap directly and also
-    /// applies it to NetworkManager.
+    /// caller-supplied altctr other than the default 99 sets the player cap directly; either way
+    /// the cap is applied to NetworkManager.
     /// </summary>
     public void ItemControl(string data,int altctr=99)
     {
@@ -402,6 +402,7 @@ public class SystemManager : MonoBehaviour
                     // collections must hold at least three and four entries.
                     pointers[0] = pointers[0] > 2 ? 0 : pointers[0];
                     madRoom_val_MaxPlayers = _MapMaxPlayerCollection[pointers[0]];
+                    NetworkManager.singleton.maxConnections = madRoom_val_MaxPlayers;
                 }
                 else
                 {
@@ -433,6 +434,7 @@ public class SystemManager : MonoBehaviour
                 pointers[0] = pointers[0] - 1;
                 pointers[0] = pointers[0] <0 ? 2 : pointers[0];
                 madRoom_val_MaxPlayers = _MapMaxPlayerCollection[pointers[0]];
+                NetworkManager.singleton.maxConnections = madRoom_val_MaxPlayers;
             }else if (sData[1] == "mt")
             {
                 pointers[1] = pointers[1] - 1;
@@ -616,16 +618,16 @@ public class SystemManager : MonoBehaviour
             btn.PingText.text = x.madRoom_Ping;  
             btn.StadiumLabel.text = _MapNameCollection[x.madRoom_val_MapNumber] + string.Empty;
             
-            // Substring match, so a value like "12" counts as "1v1" and any other value leaves the
-            // label unchanged.
-            if (x.madRoom_val_CurrentPlayers.Contains("2"))
+            // The team size follows the room's cap, the part after the slash of "current/max" (so
+            // "2/6" is "3v3"); any other cap leaves the label unchanged.
+            if (x.madRoom_val_CurrentPlayers.EndsWith("/2"))
             {
                 btn.PlayersText.text = "1v1";
-            }else if (x.madRoom_val_CurrentPlayers.Contains("4"))
+            }else if (x.madRoom_val_CurrentPlayers.EndsWith("/4"))
             {
                 btn.PlayersText.text = "2v2";
             }
-            else if (x.madRoom_val_CurrentPlayers.Contains("6"))
+            else if (x.madRoom_val_CurrentPlayers.EndsWith("/6"))
             {
                 btn.PlayersText.text = "3v3";
             }
@@ -761,8 +763,9 @@ public class SystemManager : MonoBehaviour
                         foreach (var client  in NetworkServer.connections)
                         {
                             // On the host the ID is replaced by the player's position in the
-                            // server connection list, matched by a substring of the address.
-                            if (client.address.Contains(x.PlayerIp))
+                            // server connection list, matched by the address (which the server may
+                            // give in its IPv6-mapped form); a disconnected client leaves an empty slot.
+                            if (client != null && (client.address == x.PlayerIp || client.address == "::ffff:" + x.PlayerIp))
                             { 
                                 x.PlayerId = counter2;
                             }
@@ -933,8 +936,8 @@ public class SystemManager : MonoBehaviour
                 p.ChangeTeam(true);
             }
             p.ping.text = x.PlayerPing + string.Empty;
-            // Throws if a ping string is not an integer.
-            int _tempPlayerPing = int.Parse(x.PlayerPing + string.Empty);
+            // An empty ping (no round-trip time yet) reads as 0.
+            int _tempPlayerPing = int.Parse("0" + x.PlayerPing);
 
             // Ping up to 100 shows full green, up to 140 and 160 shrinking yellow bars, above that
             // a short red bar.

@@ -572,7 +572,7 @@ public class Wlan_management : MonoBehaviour
         {
             foreach (SystemManager.madPlayers Player in Instance.MadPlayers)
             {
-                if (msg.PlayerIP.Contains(Player.PlayerIp))
+                if (msg.PlayerIP == Player.PlayerIp)
                 {
                     Player.PlayerTimeout = 10;
                 }
@@ -594,7 +594,7 @@ public class Wlan_management : MonoBehaviour
 
         // Register my callback to handle the message
         NetworkServer.RegisterHandler(Wlan_management.MyMsgType._MadPlayer, OnMadPlayerRecivedOnServer);
-        NetworkServer.RegisterHandler(Wlan_management.MyMsgType._ChatMsgId, OnNetworkChatRecived);
+        NetworkServer.RegisterHandler(Wlan_management.MyMsgType._ChatMsgId, OnNetworkChatRecivedServer);
         NetworkServer.RegisterHandler(Wlan_management.MyMsgType._MadGoal, OnGoalReciveServer);
     }
 

@@ -242,5 +242,8 @@ public class BallTests : EngineTest
         Assert.Same(car.GetComponent<NetworkIdentity>().connectionToClient, owner);
         Assert.Equal(owner.address, ba.ClientAO);
         Assert.True(ba.BS.canInterpolate);
+        EngineHost.Call(ba, "UpdateOwner", 0); // an owner id that matches no player: no client holds the ball
+        EngineHost.Step(0.1f);
+        Assert.Equal("", ba.ClientAO);
     }
 }

@@ -51,6 +51,7 @@ namespace Game.Tests
             Scenes.Click("HostButton");
             string[] pings = { "100", "140", "160", "161" };
             LanDevice[] devices = pings.Select((p, i) => new LanDevice("D" + i)).ToArray();
+            devices[3].Client.localAddress = "127.0.1.20";   // D0 is 127.0.1.2
             Lan.Run(0.1f);
             for (int i = 0; i < devices.Length; i++) devices[i].Say(i == 1 ? 0 : 1, i == 0, i == 3 ? "5" : pings[i]);
             Lan.Run(0.1f);
@@ -65,6 +66,9 @@ namespace Game.Tests
             Assert.Equal(new[] { Color.green, Color.yellow, Color.green, Color.yellow, Color.red }, rows.Select(r => r.ping.color));
             Assert.Equal(new[] { 1f, 0.771f, 1f, 0.498f, 0.237f }, rows.Select(r => r.ping.transform.GetChild(1).GetComponent<UnityEngine.UI.Image>().fillAmount));
             Assert.EndsWith("$5/6$112$", devices[0].Rooms.Last());
+            devices[0].Say(1, true, "100");   // D0's update: its connection is found by its address
+            Lan.Run(0.1f);
+            Assert.Equal(1, Scenes.Lan.MyFriends.Single(f => f.PlayerName == "D0").PlayerId);
         }
     }
 }

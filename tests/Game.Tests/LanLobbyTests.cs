@@ -124,6 +124,8 @@ namespace Game.Tests
             Scenes.Click("HostSettingpmt");                            // 8 -> 7
             Lan.Run(1.1f);
             Assert.Equal("127.0.0.1$" + Scenes.Wlan.PlayerName + "'s Room$2$4$7$$1/2$0$", bob.Rooms.Last());
+            Scenes.Ui.ItemControl("p$mp");   // players 6 -> 4
+            Assert.Equal(("4", "1/4"), (Scenes.Lan.ReturnRoomProps("mp"), Scenes.Lan.ReturnRoomProps("cp")));
         }
 
         /// <summary>J11: chat lines go through the server to every device, the sender's name in its team colour.</summary>

@@ -39,12 +39,13 @@ namespace Game.Tests
                 bob.Client.Send(NetworkPlayer.ScoreDataMsg, new NetworkPlayer.ScoreDataMessage { netId = Car(false).netId.Value, data = JsonUtility.ToJson(bobScore) });
         }
 
-        void Start(int minutes = 5)
+        void Start(int minutes = 5, string bobIp = null)
         {
             Lan.OpenMenu();
             Scenes.Click("HostButton");
             Scenes.Click("ReadyButton");
             bob = new LanDevice("Bob");
+            if (bobIp != null) bob.Client.localAddress = bobIp;
             bob.Client.RegisterHandler(M.MyMsgType._MadTimer, m => clock.Add(m.ReadMessage<M.MadTime>().MSecond));
             bob.Client.RegisterHandler(M.MyMsgType._MadGoal, m => goals.Add(m.ReadMessage<M.NetGoal>()));
             bob.Client.RegisterHandler(M.MyMsgType._MadPower, m => powers.Add(m.ReadMessage<M.MadPower>().powerID));
@@ -128,6 +129,10 @@ namespace Game.Tests
             Assert.Equal(new[] { 119, 118, 117 }, clock);
             while (!Gm.NotificationObject.activeSelf && Time.time < 70f) Run(0.5f);
             Assert.Equal(("1:00", "1 MINUTE LEFT!"), (Clock, Gm.NotificationText.text));
+            NetworkTimer.INS.ReduceTime(0);   // no time left: the match ends as at 0:00
+            Run(1f);
+            Assert.Equal((0, "0:00"), (clock.Last(), Clock));
+            Assert.True(AwardsPlayer.AWP.AfterGameScore.activeSelf);
         }
 
         /// <summary>The host's boosted shot from the centre line at a ball lying on the pitch and his goal (both awards),
@@ -177,6 +182,9 @@ namespace Game.Tests
             Assert.Equal(1, Scenes.Wlan.MadPlayers.Single(p => !p.islocal).PlayerScore);
             Assert.Equal(new[] { "BOB SCORED!", "BOB SCORED WRONG!" }, notes);
             Assert.Equal(new[] { "127.0.0.1", "127.0.1.2", "127.0.1.2" }, goals.Select(x => x.PlayerName));
+            Gm.RestartGame1();   // a restart while the last goal's restart waits: one countdown
+            Run(4.5f);
+            Assert.False(Gm.gamePause);
         }
 
         /// <summary>Driving over a boost pad refills the local car's boost; the pad goes dark and comes back 10-18 s
@@ -291,7 +299,7 @@ namespace Game.Tests
         [Fact]
         public void TimeUpShowsResultsScoreboardSavesStatsAndReturnsToMenu()
         {
-            Start();
+            Start(5, "127.0.0.10");   // the host's address, 127.0.0.1, begins Bob's
             var hostScores = new List<AwardsPlayer.PlayerScore>();
             bob.Client.RegisterHandler(NetworkPlayer.ScoreDataMsg, m => hostScores.Add(JsonUtility.FromJson<AwardsPlayer.PlayerScore>(m.ReadMessage<NetworkPlayer.ScoreDataMessage>().data)));
             Kickoff();

@@ -41,7 +41,7 @@ namespace Game.Tests
             Scenes.Click("JoinButton");
             Lan.Run(0.5f);
             ann.StopBroadcast();
-            ann.broadcastData = "127.0.1.9$Ann's Room$6$4$5$secret$5/6$42$";
+            ann.broadcastData = "127.0.1.9$Ann's Room$6$4$5$secret$2/6$42$";
             ann.StartAsServer();
             Lan.Run(1.1f);
             roomdata row = Assert.Single(Rows());
@@ -90,7 +90,7 @@ namespace Game.Tests
             Assert.False(Scenes.Ui.CheckActive(3));
             M.NetMadPlayer me = Assert.Single(got);
             Assert.True(me.PlayerName == Scenes.Wlan.PlayerName && !me.Ishost && !me.Isready && me.MadTeam == 0);
-            NetworkServer.SendToAll(M.MyMsgType._MadPlayer, Lan.Player("127.0.1.9", "Ann", 1, true, "30", true, 3));
+            NetworkServer.SendToAll(M.MyMsgType._MadPlayer, Lan.Player("127.0.1.9", "Ann", 1, true, "", true, 3));   // no round-trip time yet
             Lan.Run(1.5f);
             Assert.Equal(2, got.Count);
             Assert.Equal("Ann 's Room", Scenes.Lan.madRoom_txt_MasterClient.text);
@@ -99,6 +99,7 @@ namespace Game.Tests
             Assert.Equal(new[] { Scenes.Wlan.PlayerName, "Ann" }, rows.Select(r => r.PlayerName.text));
             Assert.Equal(new[] { "LanPlayer0", "LanPlayer1" }, rows.Select(r => r.Team.sprite.name));
             Assert.True(rows[0].Divider.gameObject.activeSelf);
+            Assert.Equal(Color.green, rows[1].ping.color);
             Assert.All(Scenes.Lan.Host_setting_buttons, b => Assert.False(b.gameObject.activeSelf));
         }
 
