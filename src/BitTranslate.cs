@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Turns chat text (OrignalText) into the player's language through the translation service and
-/// hands the result to the chat in the scene and to TranslatedText. TranslatedText is empty while
-/// a translation is on its way.
+/// hands the result to TranslatedText and to the caller's done, else to the chat in the scene.
+/// TranslatedText is empty while a translation is on its way.
 /// </summary>
 public class BitTranslate
 {
@@ -16,10 +16,10 @@ public class BitTranslate
         get { return LocalizationLang.Instance ? LocalizationLang.Instance.MyLanguageID : PlayerPrefs.GetString("Lang", "en"); }
     }
 
-    public void Convert()
+    public void Convert(System.Action<string> done = null)
     {
         TranslatedText = string.Empty;
-        TranslationService.Translate(OrignalText, TargetLanguage, Deliver);
+        TranslationService.Translate(OrignalText, TargetLanguage, done == null ? (System.Action<string>)Deliver : text => { TranslatedText = text; done(text); });
     }
 
     void Deliver(string text)

@@ -49,9 +49,11 @@ public class GameChat : Photon.MonoBehaviour
         string[] s = c.Split(new char[] { ':' }, 2);
         Name = s[0];
         c = s[1];
-        // The display happens later, in GameTraslatedResult, which reads Name from this field.
+        // The display happens later, in GameTraslatedResult, which reads Name from this field. The
+        // next message may set Name first, so each translation brings back its own message's name.
         BitTranslate.OrignalText = c;
-        BitTranslate.Instance.Convert();
+        string name = Name;
+        BitTranslate.Instance.Convert(t => { Name = name; GameTraslatedResult(t); });
     }
 
     public void GameTraslatedResult(string c)
@@ -100,11 +102,11 @@ public class GameChat : Photon.MonoBehaviour
     }
 
     /// <summary>
-    /// The background is shown only while the history holds text.
+    /// The background is shown only while the history is shown and holds text.
     /// </summary>
     void BGUpdate()
     {
-        if(txt_chatHistory.text == string.Empty)
+        if(txt_chatHistory.text == string.Empty || !txt_chatHistory.enabled)
             img_chatBG.enabled = false;
         else
             img_chatBG.enabled = true;

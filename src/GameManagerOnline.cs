@@ -262,9 +262,9 @@ public class GameManagerOnline : Photon.MonoBehaviour
                 orangeteamcount++;
         }
         PlayerSpawnPosition = int.Parse(PhotonNetwork.player.CustomProperties["spawn"] + string.Empty);
-        // Two teammates may share a spawn index. If the local one is taken, move to slot 1 when
-        // there is one other teammate, or slot 2 when there are two.
-        if (StartPostions.Contains(PlayerSpawnPosition))
+        // Two teammates may share a spawn index. The one with the lower actor ID keeps it; the other
+        // moves to slot 1 when there is one other teammate, or slot 2 when there are two.
+        if (StartPostions.Contains(PlayerSpawnPosition) && PhotonNetwork.playerList.Any(p => p.GetTeam() == PhotonNetwork.player.GetTeam() && p.ID < PhotonNetwork.player.ID && p.CustomProperties["spawn"] + string.Empty == PlayerSpawnPosition + string.Empty))
         {
             if (StartPostions.Count == 1)
             {
@@ -476,6 +476,7 @@ public class GameManagerOnline : Photon.MonoBehaviour
             }
             yield return new WaitForSeconds(0.5f);
         }
+        www.Dispose();
     }
 
     public void BallValidation()
@@ -685,7 +686,9 @@ public class GameManagerOnline : Photon.MonoBehaviour
             PhotonNetwork.DestroyAll();
         }
         PhotonNetwork.Destroy(PlayerCar.GetComponent<PhotonView>());
-        PhotonNetwork.Destroy(GameManagerOnline.Instance.Ball.GetComponent<PhotonView>());
+        // No ball is here before the first spawn has arrived or while a goal is being reset.
+        if (GameManagerOnline.Instance.Ball)
+            PhotonNetwork.Destroy(GameManagerOnline.Instance.Ball.GetComponent<PhotonView>());
     }
 
 

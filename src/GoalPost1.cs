@@ -98,8 +98,9 @@ public class GoalPost1 : Photon.MonoBehaviour {
     {
         ad.Play();
 
-        // PhotonNetwork.Destroy is called on every client that receives the RPC.
-        PhotonNetwork.Destroy(GameManagerOnline.Instance.Ball.GetComponent<PhotonView>());
+        // The master's network destroy removes the ball on every client; others may not destroy it.
+        if (PhotonNetwork.isMasterClient)
+            PhotonNetwork.Destroy(GameManagerOnline.Instance.Ball.GetComponent<PhotonView>());
 
         GameManagerOnline.Instance.Goal();
         GameManagerOnline.Instance.GenerateNotification(s, 5f);

@@ -94,9 +94,10 @@ public class LobbyChat : Photon.MonoBehaviour
             Name = string.Empty;
             BitTranslate.OrignalText = x[0];
         }
-        // Name is kept in a field because the translated text arrives later through
-        // LobbyTraslatedResult, which pairs it with the last Name set here.
-        BitTranslate.Instance.Convert();
+        // The translated text arrives later through LobbyTraslatedResult, which reads Name. The
+        // next message may set Name first, so each translation brings back its own message's name.
+        string name = Name;
+        BitTranslate.Instance.Convert(t => { Name = name; LobbyTraslatedResult(t); });
     }
 
     public void LobbyTraslatedResult(string c)

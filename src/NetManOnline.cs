@@ -151,12 +151,12 @@ public class NetManOnline : Photon.MonoBehaviour
     }
 
     /// <summary>
-    /// This assumes the "SEATS" key exists. If it has never been saved, the indexer lookup fails
-    /// before the null check is reached.
+    /// A room where the seats were never saved has no "SEATS" key; the lookup then gives null and
+    /// nothing is loaded.
     /// </summary>
     public void LoadRoomSeatData()
     {
-        string json = PhotonNetwork.room.CustomProperties["SEATS"].ToString();
+        string json = PhotonNetwork.room.CustomProperties["SEATS"] as string;
         if (json != null)
         {
             RoomSeatData = JsonUtility.FromJson<RoomSeats>(json);

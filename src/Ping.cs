@@ -52,6 +52,8 @@ public class Ping : Photon.MonoBehaviour
                 List<PhotonPlayer> pl = new List<PhotonPlayer>();
                 pl = new List<PhotonPlayer>(PhotonNetwork.playerList);
 
+                // Cleared first, so a sum left by a tick that threw below does not count again.
+                roomPing = 0;
                 foreach (PhotonPlayer p in pl)
                 {
                     // A player with no "ping" property yet parses as an empty string and throws.

@@ -167,12 +167,15 @@ namespace Game.Tests
             Menu();
             Host("Arena");
             Text map = Part(4, "GameSettingsMap").GetComponent<Text>();
+            Image image = Part(4, "GameSettingsMapImage").GetComponent<Image>();
             for (int i = 0; i < 5; i++) Scenes.Click("GameSetting01");
+            Assert.Equal("Stadium4", image.sprite.name);   // stadiumImages is read with stadium - 1
             EngineHost.Step(1.05f);   // the player list's refresh reads the room's stadium back
             Assert.Equal("CLOUD MATRIX", map.text);
             Assert.Equal("5", PhotonNetwork.room.CustomProperties["stadium"] + "");
             for (int i = 0; i < 5; i++) Scenes.Click("GameSetting00");
             Assert.Equal("MOSAIC PARK", map.text);
+            Assert.Equal("Stadium1", image.sprite.name);
         }
 
         [Theory]

@@ -66,7 +66,7 @@ namespace Game.Tests
         [Fact]
         public void MatchStartsWhenPlayersAreInGameWithCarOnSlotBallAndCountdown()
         {
-            Lobby(1, Team.red, true, ("Bob", Team.blue, 0), ("Cid", Team.red, 1));
+            Lobby(1, Team.red, true, ("Bob", Team.blue, 0), ("Cid", Team.red, 1), ("Eve", Team.red, 0));   // Eve shares my slot: the later joiner moves
             Assert.Equal("game", PhotonNetwork.player.CustomProperties["PlayerInGame"]);
             GameObject car = GameObject.Find("Player");
             Assert.NotNull(car);
@@ -76,7 +76,7 @@ namespace Game.Tests
             EngineHost.Step(1.2f);
             Assert.True(Gm.WaitingForPlayers.activeSelf);
             Assert.Null(GameObject.FindGameObjectWithTag("Ball"));
-            InGame("Bob", "Cid");
+            InGame("Bob", "Cid", "Eve");
             Assert.True(EngineHost.StepUntil(() => !Gm.WaitingForPlayers.activeSelf, 1.05f));
             Assert.Equal("3", Countdown);
             Assert.NotNull(GameObject.FindGameObjectWithTag("Ball"));
